@@ -1,0 +1,37 @@
+using Xamarin.Forms.Platform.Android;
+
+namespace Dallenor.Droid.CustomRenderers
+{
+	/// <summary>
+	/// Base entry renderer that sizes text in dip, so the system font scale setting does not
+	/// enlarge it.
+	/// </summary>
+	class CustomEntryRenderer : EntryRenderer
+	{
+		protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.Entry> e)
+		{
+			base.OnElementChanged(e);
+
+			changeFontSizeUnit();
+		}
+
+		protected override void OnElementPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+		{
+			base.OnElementPropertyChanged(sender, e);
+
+			// Reapplied after the base renderer, which sets its own size unit on FontSize changes.
+			if (e.PropertyName == Xamarin.Forms.Entry.FontSizeProperty.PropertyName)
+				changeFontSizeUnit();
+		}
+
+		void changeFontSizeUnit()
+		{
+			EntryEditText entryEditText = Control;
+			Xamarin.Forms.Entry entryElement = Element;
+			if (entryEditText != null && entryElement != null)
+			{
+                entryEditText.SetTextSize(Android.Util.ComplexUnitType.Dip, (float)entryElement.FontSize);
+			}
+		}
+	}
+}

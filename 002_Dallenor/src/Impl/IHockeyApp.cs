@@ -1,0 +1,11 @@
+namespace Dallenor.Impl
+{
+    /// <summary>
+    /// Opens the feedback screen.
+    /// </summary>
+    public interface IHockeyApp
+    {
+
+        void ShowFeedback();
+    }
+}

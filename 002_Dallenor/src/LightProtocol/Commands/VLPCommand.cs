@@ -1,0 +1,10 @@
+namespace Dallenor.LightProtocol.Commands
+{
+    /// <summary>
+    /// Light-pulse command exposed as raw bytes.
+    /// </summary>
+    public interface VLPCommand
+    {
+        byte[] Data { get; }
+    }
+}

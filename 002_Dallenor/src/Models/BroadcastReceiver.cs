@@ -1,0 +1,10 @@
+namespace Dallenor.Models
+{
+    /// <summary>
+    /// Receives broadcast text messages.
+    /// </summary>
+    public interface BroadcastReceiver
+    {
+        void OnBroadcastReceived(string message);
+    }
+}

@@ -1,0 +1,77 @@
+using Dallenor.Controls;
+using Dallenor.Exceptions;
+using Dallenor.Models;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace Dallenor.ViewModels
+{
+    /// <summary>
+    /// Saves a newly generated profile and closes the page on success; a duplicate name is reported
+    /// in a dialog and yields false instead of an error.
+    /// </summary>
+    public class SaveNewProfileLoader : BaseDataLoadVM<bool>
+    {
+        public delegate Profile GenerateProfile();
+
+        private INavigation navigation;
+        private GenerateProfile generateProfile;
+        private bool modalWindow;
+        private OnProfileSaved callback;
+
+        public SaveNewProfileLoader(IBaseView view, INavigation navigation, GenerateProfile generateProfile, bool modalWindow, OnProfileSaved callback = null) : base(view, true)
+        {
+            this.navigation = navigation;
+            this.generateProfile = generateProfile;
+            this.modalWindow = modalWindow;
+            this.callback = callback;
+        }
+
+        protected override async Task<bool> loadDataAsyncImpl(bool silentUpdate)
+        {
+            try
+            {
+                // The profile is built by the delegate at save time, so edits made after the
+                // loader was created are included.
+                await DataManager.DefaultManager.SaveNewProfileAsync(generateProfile());
+                return true;
+            } 
+            catch (ProfileDuplicateNameException)
+            {
+                await View.ShowMessageDialog(Strings.Localization.Error, Strings.Localization.ErrorDuplicateProfile, Strings.Localization.OK);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// A bool result is never treated as empty, so false still reaches onLoadSuccess, which
+        /// then does nothing.
+        /// </summary>
+        protected override bool IsEmptyResult(bool result)
+        {
+            return false;
+        }
+
+        protected override void onLoadSuccess(bool result)
+        {
+            if (result)
+            {
+                // The pop must match how the page was opened: modal pages are closed with
+                // PopModalAsync, pushed pages with PopAsync.
+                if (modalWindow)
+                {
+                    View.PopModalAsync();
+                }
+                else
+                {
+                    View.PopAsync();
+                }
+                // The callback runs after the pop is started, not after it completes, because the
+                // pop is not awaited.
+                callback?.Invoke();
+            }
+        }
+
+        public delegate void OnProfileSaved();
+    }
+}
