@@ -3,7 +3,7 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 
 namespace Dallenor
 {

@@ -1,6 +1,5 @@
 using Dallenor.Azure;
 using Dallenor.Exceptions;
-using Dallenor.Infrastructure;
 using Dallenor.Models;
 using Dallenor.Strings;
 using Dallenor.Utils;

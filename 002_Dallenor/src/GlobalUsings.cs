@@ -3,8 +3,6 @@ global using Xamarin.Forms.Xaml;
 global using FFImageLoading.Forms;
 
 global using Dallenor.Controls;
-global using Dallenor.DataModels;
-global using Dallenor.Managers;
 global using Dallenor.Strings;
 
 global using System;

@@ -123,7 +123,7 @@ namespace Dallenor {
         }
 
         public static void OpenSensorCommunicationTypePickerPage(INavigation navigation, Sensor sensor) {
-            navigation.PushAsync(new CommunicationTypePicker(sensor));
+            navigation.PushAsync(new Views.CommunicationTypePicker(sensor));
         }
 
         /// <summary>

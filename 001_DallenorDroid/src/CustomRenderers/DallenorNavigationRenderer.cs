@@ -131,7 +131,7 @@ namespace Dallenor.Droid.CustomRenderers {
     private void updateNavIcon () {
       // The custom back icon is shown only for a DallenorContentPage that is visible and asks for
       // a modal back.
-      if (currentToolbar != null && currentPage is DallenorContentPage && (currentPage as DallenorContentPage).IsVisibleToUser && DallenorNavigationPage.GetShowModalBack (currentPage)) {
+      if (currentToolbar != null && currentPage is DallenorContentPage && (currentPage as DallenorContentPage).IsVisibleToUser && DallenorNavigationPage.GetShowModalBackIcon (currentPage)) {
         currentToolbar.SetNavigationIcon (Resource.Drawable.icon_back);
       }
 

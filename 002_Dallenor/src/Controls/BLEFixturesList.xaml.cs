@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using FFImageLoading.Forms;
 
-using Dallenor.Constants;
 using Dallenor.Strings;
 
 namespace Dallenor.Controls

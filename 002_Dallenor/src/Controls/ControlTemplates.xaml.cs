@@ -360,19 +360,19 @@ namespace Dallenor.Controls
 			switch((ViewState)newValue){
 			case ViewState.Enabled:
 				await control.FadeTo(1, 250);
-				Dallenor.Utils.UIUtils.SetIsEnabled(control, true, false, true);
+				Dallenor.Utils.UIUtils.SetIsEnabled<View>(control, true, false, true);
 				break;
 			case ViewState.DisabledDimmed:
 				await control.FadeTo((control as AnimatedView).OpacityDisabled, 250);
-				Dallenor.Utils.UIUtils.SetIsEnabled(control, false, false, true);
+				Dallenor.Utils.UIUtils.SetIsEnabled<View>(control, false, false, true);
 				break;
 			case ViewState.DisabledOverrideAll:
 				await control.FadeTo(1, 250);
-				Dallenor.Utils.UIUtils.SetIsEnabled(control, false, true, true);
+				Dallenor.Utils.UIUtils.SetIsEnabled<View>(control, false, true, true);
 				break;
 			case ViewState.DisabledDimmedOverrideAll:
 				await control.FadeTo((control as AnimatedView).OpacityDisabled, 250);
-				Dallenor.Utils.UIUtils.SetIsEnabled(control, false, true, true);
+				Dallenor.Utils.UIUtils.SetIsEnabled<View>(control, false, true, true);
 				break;
 			}
 		}

@@ -91,7 +91,7 @@ namespace Dallenor.Controls
 				})
 			});
 
-			popupLayout.ShowPopup(frame, relativeToView: labelName);
+			popupLayout.ShowPopup(frame, target: labelName);
 		}
 
 		public void HideNamePopup()
@@ -101,7 +101,7 @@ namespace Dallenor.Controls
 
 		public void ShowError(Exception e)
 		{
-			baseView.OnError(e, dismissAfter: true);
+			baseView.OnError(e, dialog: true);
 		}
 
 		public void NotifySendingStatus()

@@ -1,4 +1,3 @@
-using Dallenor.DataModels;
 using Xamarin.Forms;
 
 namespace Dallenor.Controls

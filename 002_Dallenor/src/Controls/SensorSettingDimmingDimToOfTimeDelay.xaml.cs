@@ -1,8 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Dallenor.Utilities;
-using Dallenor.Hardware.Bluetooth;
 using Dallenor.Models;
 using Dallenor.Strings;
 

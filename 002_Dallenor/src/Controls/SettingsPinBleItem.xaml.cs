@@ -1,4 +1,3 @@
-using Dallenor.Utilities;
 using Xamarin.Forms;
 
 namespace Dallenor.Controls

@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Identity.Client;
 
 namespace Dallenor.Models
 {
@@ -12,6 +13,11 @@ namespace Dallenor.Models
         public Exception Exception { get; }
 
         public User User { get; }
+
+        /// <summary>
+        /// True when the user cancelled the sign-in, which callers do not report as an error.
+        /// </summary>
+        public bool IsCancelled => (Exception as MsalException)?.ErrorCode == "authentication_canceled";
 
         public AuthResult(Exception exception)
         {

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Dallenor.Audio;
 using Dallenor.Controls;
 using Dallenor.Utils;
 using Dallenor.ViewModels;

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 
 using Dallenor.Controls;
+using ViewState = Dallenor.Controls.ViewState;
 using Plugin.Permissions.Abstractions;
 using Plugin.Permissions;
 

@@ -5,10 +5,8 @@ using System.ComponentModel;
 using System.Windows.Input;
 
 using Dallenor.Bluetooth;
-using Dallenor.LightProtocol.CustomServices;
 using Dallenor.LightProtocol;
 using Dallenor.LightProtocol.Commands;
-using Dallenor.LightProtocol.Data;
 using Dallenor.Models;
 using Dallenor.Exceptions;
 using Dallenor.Controls;

@@ -120,7 +120,7 @@ namespace Dallenor.ViewModels
         {
             // Refreshes the cached user details; the properties read them from DataManager
             // afterwards.
-            await DataManager.DefaultManager.UpdateUserDetailsAsync(forceRefresh: false);
+            await DataManager.DefaultManager.UpdateUserDetailsAsync(forceUpdate: false);
             return null;
         }
 

@@ -149,7 +149,7 @@ namespace Dallenor.ViewModels
             }
 
             // Silent updates may use cached data; a visible reload forces a fetch.
-            profiles = await DataManager.DefaultManager.GetProfilesAsync(forceRefresh: !silentUpdate, sensorId: filterSensor?.Id, profileType: filterProfileType);
+            profiles = await DataManager.DefaultManager.GetProfilesAsync(sync: !silentUpdate, filterSensorId: filterSensor?.Id, filterProfileType: filterProfileType);
             return await generateGroups();
         }
 

@@ -57,7 +57,7 @@ namespace Dallenor.ViewModels
         class ProfileLoader : BaseDataLoadVM<object>
         {
             ProfileOverviewVM vm;
-            public ProfileLoader(ProfileOverviewVM vm, IBaseView view) : base(view)
+            public ProfileLoader(ProfileOverviewVM vm, IBaseView view) : base(view, false)
             {
                 this.vm = vm;
             }

@@ -11,7 +11,6 @@ using Dallenor.Models;
 using Dallenor.Strings;
 using Dallenor.Utils;
 using Xamarin.Forms;
-using static Dallenor.Models.Log;
 
 namespace Dallenor.ViewModels
 {
@@ -294,7 +293,7 @@ namespace Dallenor.ViewModels
             // UIElements always holds every sensor, hidden ones included, while Collection holds
             // only visible sensors outside edit mode; reorder and visibility indexes refer to the
             // full list.
-            UIElements = new List<UIReorderElement>(DataManager.DefaultManager.GetSensorsCached(showVisibleOnly: false));
+            UIElements = new List<UIReorderElement>(DataManager.DefaultManager.GetSensorsCached(visibleOnly: false));
             PropertyChanged(this, new PropertyChangedEventArgs("Collection"));
             notifyUiElementsChanged();
 
@@ -317,7 +316,7 @@ namespace Dallenor.ViewModels
         {
             base.OnEmptyResult();
 
-            UIElements = new List<UIReorderElement>(DataManager.DefaultManager.GetSensorsCached(showVisibleOnly: false));
+            UIElements = new List<UIReorderElement>(DataManager.DefaultManager.GetSensorsCached(visibleOnly: false));
             notifyUiElementsChanged();
             // An empty visible list can still have hidden sensors, so the edit item stays
             // available with the full count to let the user unhide them.

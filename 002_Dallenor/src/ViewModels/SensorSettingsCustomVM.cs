@@ -1,4 +1,4 @@
-using Dallenor.Auth;
+using ViewState = Dallenor.Controls.ViewState;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

@@ -37,7 +37,7 @@ namespace Dallenor.ViewModels
             this.profileType = profileType;
             // Calibration is cleared when the photocell is disabled, so that value is not kept
             // with the profile.
-            if (profile.PhotoCellMode == PhotoCellMode.Disabled)
+            if (profile.PhotoCellMode == Models.PhotoCellMode.Disabled)
             {
                 profile.CalibrationFc = null;
             }

@@ -1,7 +1,6 @@
 using Dallenor.Exceptions;
 using Dallenor.LightProtocol;
 using Dallenor.LightProtocol.Commands;
-using Dallenor.LightProtocol.Utils;
 using Dallenor.Models;
 using Dallenor.Strings;
 using Dallenor.Utils;

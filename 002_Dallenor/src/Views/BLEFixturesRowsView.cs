@@ -62,7 +62,7 @@ namespace Dallenor.Views
         {
             foreach (var child in itemsContainer.Children)
             {
-                CheckBox fixtureCheckbox = ((FixtureRowItem)child).CheckBox;
+                var fixtureCheckbox = ((FixtureRowItem)child).CheckBox;
 
                 // The checkbox is only written when it needs to change, so rows that are already
                 // unchecked get no redundant set.

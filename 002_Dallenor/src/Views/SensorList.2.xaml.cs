@@ -9,6 +9,8 @@ namespace Dallenor.Views
 {
     public partial class SensorList : Dallenor.Controls.EditContentPage   {
         private sealed partial class bp {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds one sensor row as a fresh cell each call; every element gets its own name
             /// scope, so names registered here never collide across rows.

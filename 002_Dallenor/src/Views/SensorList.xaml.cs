@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using Dallenor.Controls;
-using Dallenor.Cells;
 using Dallenor.Strings;
 using Dallenor.ViewModels;
 

@@ -1,5 +1,4 @@
 using Dallenor.Controls;
-using Dallenor.Helpers;
 using Dallenor.Models;
 using Dallenor.ViewModels;
 using FFImageLoading.Forms;
