@@ -6,9 +6,9 @@ namespace Dallenor
         /// Builds the control template for a settings row: title in column 0, hint and input
         /// content sharing column 1, and a switch in column 2.
         /// </summary>
-        private static DataTemplate CreateSettingsItemTemplate()
+        private static ControlTemplate CreateSettingsItemTemplate()
         {
-            return new DataTemplate(() =>
+            return new ControlTemplate(() =>
             {
                 DisabledGrid grid = new DisabledGrid
                 {

@@ -12,6 +12,7 @@ namespace Dallenor
         public App()
         {
             InitializeComponent();
+            Resources["SensorSettingsItemTemplate"] = CreateSettingsItemTemplate();
             // MainPage is set before any data-manager call, so a screen always exists even if the
             // version check or sync fails or runs long.
             MainPage = NavigationFactory.CreateFirstPage();

@@ -90,7 +90,7 @@ namespace Dallenor
             Settings = new Settings();
 
             azureHttpHandler = new AzureHttpHandler(this);
-            client = new MobileServiceClient("https://api.example/", azureHttpHandler);
+            client = new MobileServiceClient(Settings.ServiceUrl, azureHttpHandler);
 
             User = User.CreateUserFromSettings(Settings);
             if (User != null)
@@ -911,7 +911,7 @@ namespace Dallenor
 
         private async Task<T> SendAzureRequest<T>(string endpoint)
         {
-            var request = new HttpRequestMessage(HttpMethod.Get, "https://api.example/" + endpoint);
+            var request = new HttpRequestMessage(HttpMethod.Get, Settings.ServiceUrl + endpoint);
             request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             request.Headers.Add("ZUMO-API-VERSION", "2.0.0");
 

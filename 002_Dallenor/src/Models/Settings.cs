@@ -55,6 +55,17 @@ namespace Dallenor.Models
             setValue<bool>("AzurePullFailed_" + (int)type, failed);
         }
 
+        /// <summary>
+        /// Address of the backend service.
+        /// </summary>
+        public string ServiceUrl
+        {
+            get
+            {
+                return getValue<string>("ServiceUrl", "https://api.example/");
+            }
+        }
+
         public bool AzurePushFailed
         {
             get
