@@ -7,6 +7,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer (typeof (BindablePicker), typeof (Dallenor.Droid.CustomRenderers.BindablePickerRenderer))]
 namespace Dallenor.Droid.CustomRenderers {
   class BindablePickerRenderer : PickerRenderer {
     /// <summary>

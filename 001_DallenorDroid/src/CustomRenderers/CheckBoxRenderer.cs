@@ -5,6 +5,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer (typeof (Dallenor.Controls.CheckBox), typeof (Dallenor.Droid.CustomRenderers.CheckBoxRenderer))]
 namespace Dallenor.Droid.CustomRenderers {
   /// <summary>
   /// Draws its own Android CheckBox and keeps its Checked state in step with the Forms control in

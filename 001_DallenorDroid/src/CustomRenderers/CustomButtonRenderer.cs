@@ -4,6 +4,7 @@ using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer (typeof (Xamarin.Forms.Button), typeof (Dallenor.Droid.CustomRenderers.CustomButtonRenderer))]
 namespace Dallenor.Droid.CustomRenderers {
   class CustomButtonRenderer : ButtonRenderer {
     protected void changeFontSizeUnit () {

@@ -1,5 +1,6 @@
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Entry), typeof(Dallenor.Droid.CustomRenderers.CustomEntryRenderer))]
 namespace Dallenor.Droid.CustomRenderers
 {
 	/// <summary>

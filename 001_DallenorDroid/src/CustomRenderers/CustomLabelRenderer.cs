@@ -2,6 +2,7 @@ using Xamarin.Forms.Platform.Android;
 using System.ComponentModel;
 using Android.Widget;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Label), typeof(Dallenor.Droid.CustomRenderers.CustomLabelRenderer))]
 namespace Dallenor.Droid.CustomRenderers
 {
     /// <summary>

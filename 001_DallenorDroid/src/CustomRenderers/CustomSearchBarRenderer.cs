@@ -3,6 +3,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer (typeof (SearchBar), typeof (Dallenor.Droid.CustomRenderers.CustomSearchBarRenderer))]
 namespace Dallenor.Droid.CustomRenderers {
   class CustomSearchBarRenderer : SearchBarRenderer {
     /// <summary>

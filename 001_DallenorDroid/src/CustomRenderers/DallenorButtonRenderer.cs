@@ -4,6 +4,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer (typeof (DallenorButton), typeof (Dallenor.Droid.CustomRenderers.DallenorButtonRenderer))]
 namespace Dallenor.Droid.CustomRenderers {
   class DallenorButtonRenderer : CustomButtonRenderer {
     protected override void OnElementChanged (ElementChangedEventArgs<Xamarin.Forms.Button> e) {

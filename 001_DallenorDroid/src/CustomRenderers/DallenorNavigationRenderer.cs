@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using DallenorNavigationPage = Dallenor.Views.DallenorNavigationPage;
 
+[assembly: ExportRenderer (typeof (DallenorNavigationPage), typeof (Dallenor.Droid.CustomRenderers.DallenorNavigationRenderer))]
 namespace Dallenor.Droid.CustomRenderers {
   /// <summary>
   /// Drives the toolbar's centred logo or title from properties on the current page.

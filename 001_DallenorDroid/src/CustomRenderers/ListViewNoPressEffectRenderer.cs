@@ -3,6 +3,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer (typeof (Dallenor.Controls.ListViewNoPressEffect), typeof (Dallenor.Droid.CustomRenderers.ListViewNoPressEffectRenderer))]
 namespace Dallenor.Droid.CustomRenderers {
   class ListViewNoPressEffectRenderer : ListViewRenderer {
     /// <summary>

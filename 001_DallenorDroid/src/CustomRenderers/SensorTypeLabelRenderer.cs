@@ -3,6 +3,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer (typeof (Dallenor.Controls.SensorTypeLabel), typeof (Dallenor.Droid.CustomRenderers.SensorTypeLabelRenderer))]
 namespace Dallenor.Droid.CustomRenderers {
   class SensorTypeLabelRenderer : CustomLabelRenderer {
     protected override void OnElementChanged (ElementChangedEventArgs<Label> e) {

@@ -3,6 +3,7 @@ using Dallenor.Controls;
 using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer (typeof (TintImage), typeof (Dallenor.Droid.CustomRenderers.TintImageRenderer))]
 namespace Dallenor.Droid.CustomRenderers {
   class TintImageRenderer : ImageRenderer {
     /// <summary>
