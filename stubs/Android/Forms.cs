@@ -235,14 +235,21 @@ namespace Xamarin.Forms.Platform.Android
                 foreach (var e in Walk(child, visibleOnly)) yield return e;
         }
 
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<ListView, Dictionary<object, Cell>> rowCells = new();
+
         static IEnumerable<Element> Rows(ListView list)
         {
             var controller = (IListViewController)list;
             var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
             var rows = new List<Element> { controller.HeaderElement };
+            // With RecycleElement each lookup builds a new cell, so the cells shown are kept, one an
+            // item, as the platform's recycled views are.
+            var shown = rowCells.GetOrCreateValue(list);
             for (var i = 0; i < items.Count; i++)
             {
-                rows.Add(items[i]);
+                var item = items.ListProxy[i];
+                if (list.CachingStrategy == ListViewCachingStrategy.RetainElement || item == null) rows.Add(items[i]);
+                else rows.Add(shown.TryGetValue(item, out var cell) ? cell : shown[item] = items[i]);
                 if (list.IsGroupingEnabled) rows.AddRange(items.GetGroup(i));
             }
             rows.Add(controller.FooterElement);
