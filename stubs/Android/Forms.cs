@@ -245,12 +245,18 @@ namespace Xamarin.Forms.Platform.Android
             // With RecycleElement each lookup builds a new cell, so the cells shown are kept, one an
             // item, as the platform's recycled views are.
             var shown = rowCells.GetOrCreateValue(list);
+            void Add(ITemplatedItemsList<Cell> from, int i)
+            {
+                var item = from.ListProxy[i];
+                if (list.CachingStrategy == ListViewCachingStrategy.RetainElement || item == null) rows.Add(from[i]);
+                else rows.Add(shown.TryGetValue(item, out var cell) ? cell : shown[item] = from[i]);
+            }
             for (var i = 0; i < items.Count; i++)
             {
-                var item = items.ListProxy[i];
-                if (list.CachingStrategy == ListViewCachingStrategy.RetainElement || item == null) rows.Add(items[i]);
-                else rows.Add(shown.TryGetValue(item, out var cell) ? cell : shown[item] = items[i]);
-                if (list.IsGroupingEnabled) rows.AddRange(items.GetGroup(i));
+                Add(items, i);
+                // A group's rows are kept the same way.
+                var group = list.IsGroupingEnabled ? items.GetGroup(i) : null;
+                for (var j = 0; j < (group?.Count ?? 0); j++) Add(group, j);
             }
             rows.Add(controller.FooterElement);
             return rows.Where(r => r != null);

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Android.App;
 using StandIn;
@@ -77,7 +78,7 @@ namespace AndroidHost
                 var pages = Platform.Walk(root, true).OfType<Page>().ToList();
                 var title = pages.Select(p => ToolbarText(p) ?? p.Title).LastOrDefault(t => !string.IsNullOrEmpty(t));
                 text.AppendLine("== " + (title ?? "") + " ==");
-                var items = pages.SelectMany(p => p.ToolbarItems).Select(i => i.Text).Where(t => !string.IsNullOrEmpty(t)).ToList();
+                var items = pages.SelectMany(p => p.ToolbarItems).Where(i => !string.IsNullOrEmpty(i.Text)).Select(i => i.Text + (i.IsEnabled ? "" : " (disabled)")).ToList();
                 if (ClosedFlyout(pages) != null) items.Insert(0, Menu);
                 if (items.Count > 0) text.AppendLine("toolbar: " + string.Join(" | ", items.Select(i => "[" + i + "]")));
                 Cell row = null;
@@ -144,7 +145,8 @@ namespace AndroidHost
         /// <summary>How one element shows on the text screen; null for what shows no text.</summary>
         static string Describe(Element e)
         {
-            var text = Get(e, "Text") as string ?? (e as Label)?.FormattedText?.ToString();
+            // A layout draws no text of its own; its children show it (a TabView's label).
+            var text = e is Layout ? null : Get(e, "Text") as string ?? (e as Label)?.FormattedText?.ToString();
             var state = Get(e, "IsToggled") ?? Get(e, "IsChecked") ?? Get(e, "Checked") ?? Get(e, "On");
             var disabled = e is VisualElement v && !v.IsEnabled ? " (disabled)" : "";
             switch (e)
@@ -156,9 +158,25 @@ namespace AndroidHost
                     return "[entry " + Get(e, "Placeholder") + "] " + value + disabled;
                 case ActivityIndicator a: return a.IsRunning ? "(busy)" : null;
                 case TextCell cell: return cell.Text + (string.IsNullOrEmpty(cell.Detail) ? "" : " | " + cell.Detail);
+                case WebView web: return WebText((web.Source as UrlWebViewSource)?.Url);
+                // An icon that is a button of its own, or a mark laid over a control (a fixture row's
+                // result), shows as its image's name, e.g. (ic_up).
+                case Image i when (i.InputTransparent || i.Parent is ContentView p && p.GestureRecognizers.Count > 0) && i.Source is FileImageSource f:
+                    return "(" + Path.GetFileNameWithoutExtension(f.File) + ")";
             }
             if (state is bool on) return "[" + (on ? "x" : " ") + "] " + text + disabled;
             return string.IsNullOrWhiteSpace(text) ? null : text.Trim();
+        }
+
+        /// <summary>What a web view shows: a packaged asset's text (file:///android_asset/ is the
+        /// head's Assets folder beside the program), else the address it loads.</summary>
+        static string WebText(string url)
+        {
+            const string assets = "file:///android_asset/";
+            var file = url?.StartsWith(assets) == true ? Path.Combine(AppContext.BaseDirectory, "Assets", url.Substring(assets.Length)) : null;
+            if (file == null || !File.Exists(file)) return "[web] " + url;
+            var text = Regex.Replace(File.ReadAllText(file), "<head.*?</head>|<[^>]*>", "", RegexOptions.Singleline);
+            return Regex.Replace(text.Trim(), @"\s*\n\s*", "\n  ");
         }
 
         /// <summary>Prints the screen if it changed since it was last printed.</summary>
@@ -192,8 +210,18 @@ namespace AndroidHost
                     return 0;
                 }
                 var item = Match(pages.SelectMany(p => p.ToolbarItems), i => i.Text, text);
+                if (item != null && !item.IsEnabled) throw new InvalidOperationException(item.Text + " is disabled");
                 if (item != null) { ((IMenuItemController)item).Activate(); return 0; }
                 var shown = Platform.Walk(Root, true).ToList();
+                // "SHOWN TEXT", SHOWN as the screen prints it ("[ ]", "[ Identify ]", "(ic_arrow)"): that
+                // element in the row that shows TEXT (a fixture's name).
+                var inRow = Regex.Match(text, @"^(\[[^\]]*\]|\([^)]*\)) (.+)$");
+                if (inRow.Success)
+                {
+                    var label = Match(shown.OfType<Label>(), l => l.Text, inRow.Groups[2].Value) ?? throw new ArgumentException("nothing shown reads " + text);
+                    TapElement(Beside(label, shown, x => Describe(x)?.Trim() == inRow.Groups[1].Value) ?? throw new ArgumentException("no " + text), shown);
+                    return 0;
+                }
                 var target = Match(shown.Where(e => Describe(e) != null), e => Get(e, "Text") as string ?? Describe(e), text)
                     ?? throw new ArgumentException("nothing shown reads " + text);
                 TapElement(target, shown);
@@ -265,6 +293,14 @@ namespace AndroidHost
                     return 0;
                 }
                 var shown = Platform.Walk(Root, true).ToList();
+                // A slider beside the label is dragged to the number typed.
+                if (shown.Where(e => e is Label && Match(new[] { e }, l => ((Label)l).Text, field) != null)
+                    .Select(l => Beside(l, shown, x => x is Slider)).FirstOrDefault(s => s != null) is Slider slider)
+                {
+                    if (!slider.IsEnabled) throw new InvalidOperationException("slider " + field + " is disabled");
+                    slider.Value = double.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+                    return 0;
+                }
                 var input = Match(shown.OfType<InputView>(), i => Get(i, "Placeholder") as string, field)
                     ?? shown.Where(e => e is Label && Match(new[] { e }, l => ((Label)l).Text, field) != null)
                         .Select(l => Beside(l, shown, x => x is InputView) as InputView).FirstOrDefault(i => i != null)

@@ -2,6 +2,7 @@
 // version.json and users.json; /tables/{name} keeps each user's rows in SQLite (the data folder is --data or
 // DALLENOR_BACKEND_DATA, else a folder under the temp dir). The user is the "sub" of the unsigned JWT-shaped bearer
 // token; a missing or expired token gets 401. Listens on 127.0.0.1 only (--urls or --port, default 5080).
+// A version.json or users.json in the data folder is read in place of the one beside the program.
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -25,7 +26,8 @@ var connectionString = new SqliteConnectionStringBuilder { DataSource = Path.Com
 Exec("CREATE TABLE IF NOT EXISTS rows (usr TEXT, tbl TEXT, id TEXT, json TEXT, updatedAt INTEGER, deleted INTEGER, " +
     "PRIMARY KEY (usr, tbl, id))");
 var jsonOptions = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip };
-JsonNode ReadData(string file) => JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, file)), null, jsonOptions)!;
+JsonNode ReadData(string file) => JsonNode.Parse(File.ReadAllText(File.Exists(Path.Combine(dataDir, file))
+    ? Path.Combine(dataDir, file) : Path.Combine(AppContext.BaseDirectory, file)), null, jsonOptions)!;
 long lastTicks = 0;
 var writeGate = new object();
 var app = builder.Build();

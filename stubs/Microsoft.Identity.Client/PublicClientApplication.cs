@@ -3,7 +3,8 @@
 // throws MsalException("authentication_canceled"), as a user's Back would. With DALLENOR_FORGOT_PASSWORD=1 the
 // policies B2C_1_SignInUp/B2C_1_SignUp answer "AADB2C90118" until a B2C_1_PwdReset sign-in succeeds in this process.
 // The token is an unsigned JWT whose payload is {"sub","name","policy","exp"}; the last result is cached per
-// clientId in msal_<clientId>.json in MyDocuments (PlatformParameters comes from the Android stand-in).
+// clientId in msal_<clientId>.json in MyDocuments (PlatformParameters comes from the Android stand-in). Each
+// interactive sign-in prints its policy and account, as its page would show them.
 using System;
 using System.IO;
 using System.Text;
@@ -86,6 +87,7 @@ namespace Microsoft.Identity.Client
         public Task<AuthenticationResult> AcquireTokenAsync(string[] scopes, string loginHint, UiOptions options, string extraQueryParameters, string[] additionalScope, string authority, string policy) => Task.Run(() =>
         {
             string account = Environment.GetEnvironmentVariable("DALLENOR_ACCOUNT");
+            Console.WriteLine("[sign-in] " + policy + ": " + (string.IsNullOrEmpty(account) ? "cancelled" : account));
             if (string.IsNullOrEmpty(account))
                 throw new MsalException("authentication_canceled", "User canceled authentication.");
             if (Environment.GetEnvironmentVariable("DALLENOR_FORGOT_PASSWORD") == "1" && !passwordReset

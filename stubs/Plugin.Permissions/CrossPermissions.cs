@@ -1,5 +1,7 @@
 // Stand-in for Plugin.Permissions: every permission is Granted, except those the host puts in
-// CrossPermissions.Denied (its switch for the denied path, e.g. CrossPermissions.Denied.Add(Permission.Camera)).
+// CrossPermissions.Denied (its switch for the denied path, e.g. CrossPermissions.Denied.Add(Permission.Camera)),
+// which starts with those named in DALLENOR_DENIED (e.g. DALLENOR_DENIED=Camera), as a user who said no.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -16,7 +18,8 @@ namespace Plugin.Permissions
 {
     public static class CrossPermissions
     {
-        public static readonly HashSet<Permission> Denied = new HashSet<Permission>();
+        public static readonly HashSet<Permission> Denied = new HashSet<Permission>((Environment.GetEnvironmentVariable("DALLENOR_DENIED") ?? "")
+            .Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(n => (Permission)Enum.Parse(typeof(Permission), n.Trim(), true)));
 
         public static PermissionsImplementation Current { get; } = new PermissionsImplementation();
     }

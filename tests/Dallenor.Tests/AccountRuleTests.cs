@@ -32,4 +32,17 @@ public class AccountRuleTests
     [InlineData(1, false)]
     public void ApiVersionIsNewerOnlyWhenGreater(int server, bool newer) =>
         Assert.Equal(newer, new Dallenor.Models.Version { apiVersion = server }.IsApiVersionNewer(1));
+
+    [Fact]
+    public void AnotherUserSigningInClearsTheLocalDatabase()
+    {
+        using var backend = new Phone.Backend();
+        SignInTests.AddProfile(backend, "alice", "Hallway");
+        var phone = Phone.NewDataFolder();
+        Assert.Contains("Hallway", Phone.Run(phone, backend.Url, SignInTests.As("alice"), "wait 2", "tap Sign in", "wait 3", "tap menu", "tap Saved Profiles", "wait 3"));
+        var screen = Phone.Run(phone, backend.Url, SignInTests.As("demo"), "wait 3", "tap menu", "tap My Account", "wait 2",
+            "tap Reset Password", "wait 2", "tap menu", "tap Saved Profiles", "wait 3");
+        Assert.Contains("Dana Demo", screen);
+        Assert.DoesNotContain("Hallway", screen);
+    }
 }

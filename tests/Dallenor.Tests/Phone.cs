@@ -51,7 +51,7 @@ namespace Dallenor.Tests
                 var port = ((IPEndPoint)listener.LocalEndpoint).Port;
                 listener.Stop();
                 Url = "http://127.0.0.1:" + port + "/";
-                var dll = Path.Combine(root, "stubs", "Backend", "bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Parent.Name, "net10.0", "Backend.dll");
+                var dll = Path.Combine(root, "stubs", "Backend", "bin", new DirectoryInfo(AppContext.BaseDirectory).Parent.Name, "net10.0", "Backend.dll");
                 process = Start(dll, "--port " + port + " --data " + DataFolder, null);
                 using var client = new System.Net.Http.HttpClient();
                 for (var i = 0; i < 100; i++)

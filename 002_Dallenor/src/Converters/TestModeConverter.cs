@@ -12,7 +12,7 @@ namespace Dallenor.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return ((TestMode)value).LocalizedName;
+            return ((TestMode)value)?.LocalizedName;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

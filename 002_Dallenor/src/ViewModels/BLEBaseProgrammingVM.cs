@@ -144,7 +144,7 @@ namespace Dallenor.ViewModels
 
             if (connection.IsError == false)
             {
-                ToastMessage?.Show(3000, Localization.BLEIdentifySignalSentOn);
+                ToastMessage?.Show(3000, string.Format(Localization.BLEIdentifySignalSentOn, 1));
             }
         }
 

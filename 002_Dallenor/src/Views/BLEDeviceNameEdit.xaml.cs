@@ -25,10 +25,8 @@ namespace Dallenor.Views {
 
 			DallenorNavigationPage.SetCenterTitle(this, Localization.BLEDeviceNameEditTitle);
 			DallenorNavigationPage.SetCenterMode(this, DallenorNavigationPage.CenterMode.TitleSubtitle);
-			ToolbarItems.Add(new ToolbarItem(Localization.Done, null, 
-				 () => {
-					 vm.SaveCommand.Execute(null);
-				 }));
+			// Done follows the save command, so it is off while the name is empty.
+			ToolbarItems.Add(new ToolbarItem { Text = Localization.Done, Command = vm.SaveCommand });
 			
 			icClear.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(async () => {
 				vm.ClearEntryCommand.Execute(null);

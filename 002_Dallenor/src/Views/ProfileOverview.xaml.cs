@@ -35,7 +35,7 @@ namespace Dallenor.Views
             // ask for confirmation before deleting the profile
             this.deleteLabel.Command = new Command(async () => {
                 
-                bool response = await DisplayAlert(Localization.DeleteProfile, Localization.DeleteProfileDialogDescription, Localization.Delete, Localization.Cancel);
+                bool response = await DisplayAlert(Localization.DeleteProfile, string.Format(Localization.DeleteProfileDialogDescription, profile.Name), Localization.Delete, Localization.Cancel);
 
                 // Only a confirmed dialog deletes; cancelling leaves the profile untouched.
                 if (response)
