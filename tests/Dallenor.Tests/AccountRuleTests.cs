@@ -39,8 +39,8 @@ public class AccountRuleTests
         using var backend = new Phone.Backend();
         SignInTests.AddProfile(backend, "alice", "Hallway");
         var phone = Phone.NewDataFolder();
-        Assert.Contains("Hallway", Phone.Run(phone, backend.Url, SignInTests.As("alice"), "wait 2", "tap Sign in", "wait 3", "tap menu", "tap Saved Profiles", "wait 3"));
-        var screen = Phone.Run(phone, backend.Url, SignInTests.As("demo"), "wait 3", "tap menu", "tap My Account", "wait 2",
+        Assert.Contains("Hallway", Phone.Run(phone, backend.Url, Phone.As("alice"), "wait 2", "tap Sign in", "wait 3", "tap menu", "tap Saved Profiles", "wait 3"));
+        var screen = Phone.Run(phone, backend.Url, Phone.As("demo"), "wait 3", "tap menu", "tap My Account", "wait 2",
             "tap Reset Password", "wait 2", "tap menu", "tap Saved Profiles", "wait 3");
         Assert.Contains("Dana Demo", screen);
         Assert.DoesNotContain("Hallway", screen);

@@ -17,10 +17,8 @@ namespace Dallenor.Tests
         static string Run(string account, params string[] commands)
         {
             using var backend = new Phone.Backend();
-            return Phone.Run(Phone.NewDataFolder(), backend.Url, new Dictionary<string, string> { ["DALLENOR_ACCOUNT"] = account }, commands);
+            return Phone.Run(Phone.NewDataFolder(), backend.Url, Phone.As(account), commands);
         }
-
-        static string LastScreen(string output) => output.Substring(output.LastIndexOf("== "));
 
         [Fact]
         public void PushingSettingsProgramsTheTickedFixturesAndAWrongPinIsNotRetried()
@@ -34,7 +32,7 @@ namespace Dallenor.Tests
             Assert.Single(Regex.Matches(output, @"\[fixture SensorSwitch00311\] connected"));
             Assert.Contains("[fixture SensorSwitch00311] PIN refused", output);
             Assert.Contains("Failed 1", output);
-            var screen = LastScreen(output);
+            var screen = Phone.LastScreen(output);
             Assert.Contains("(ic_checkbox_success)\n  SensorSwitch00042", screen);
             Assert.Contains("(ic_checkbox_error)\n  SensorSwitch00311", screen);
         }
@@ -64,7 +62,7 @@ namespace Dallenor.Tests
         {
             var output = Run("diag", "wait 2", "tap Sign in", "wait 5", "tap Fixture diagnostics", "wait 1", "tap Smart Hub - BLE", "wait 1",
                 "tap Get Diagnostics", "wait 3", "tap [ Diagnostics ] Lobby-00107", "type PIN 123456", "tap OK", "wait 3");
-            var screen = LastScreen(output);
+            var screen = Phone.LastScreen(output);
             foreach (var shown in new[] { "Lobby-00107", "40000 hours", "44 °C", "Thermal Foldback Engaged\n  1", "2.4.1.0", "BLE-SOC 1.4", "1.9.0.3", "SH-200-A", "SNS-410" })
                 Assert.Contains(shown, screen);
         }
@@ -78,7 +76,7 @@ namespace Dallenor.Tests
             Assert.Contains("toolbar: [Done (disabled)]", output);
             Assert.Contains("[fixture Lobby-00107] renamed to Main Hall E-00107", output);
             Assert.DoesNotContain("[fixture SmartHub01234]", output);
-            var screen = LastScreen(output);
+            var screen = Phone.LastScreen(output);
             Assert.Contains("Main Hall E-00107", screen);
             Assert.Contains("Back door", screen);
         }
@@ -91,7 +89,7 @@ namespace Dallenor.Tests
             foreach (var name in new[] { "SensorSwitch00042", "Lobby-00107", "SensorSwitch00311", "SmartHub01234" })
                 Assert.Contains(name, scan);
             Assert.Contains("== Scan device type / VLP Test ==", output);
-            Assert.Contains("This device appears to not be compatible", LastScreen(output));
+            Assert.Contains("This device appears to not be compatible", Phone.LastScreen(output));
         }
     }
 }

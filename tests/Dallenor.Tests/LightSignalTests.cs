@@ -21,10 +21,8 @@ namespace Dallenor.Tests
             return Phone.Run(Phone.NewDataFolder(), backend.Url, env, commands);
         }
 
-        static string Last(string output) => output.Substring(output.LastIndexOf("== "));
-
         /// <summary>The screen shown when the command was last typed.</summary>
-        static string At(string output, string command) => Last(output.Substring(0, output.LastIndexOf("\n> " + command, System.StringComparison.Ordinal)));
+        static string At(string output, string command) => Phone.LastScreen(output.Substring(0, output.LastIndexOf("\n> " + command, System.StringComparison.Ordinal)));
 
         [Fact]
         public void CustomSettingsNeedAThreeDigitPinAndClearReturnsTheDefaults()
@@ -36,7 +34,7 @@ namespace Dallenor.Tests
             var set = At(output, "tap Clear");
             foreach (var shown in new[] { "[entry ] 3", "[picker ] 5 min.\n", "80%", "[picker ] 2.5 min.\n", "[picker ] On-Off + ADC.\n", "[ Start Programming fixtures ]\n", "-- dialog: Clear Setting --" })
                 Assert.Contains(shown, set);
-            var screen = Last(output);
+            var screen = Phone.LastScreen(output);
             foreach (var shown in new[] { "[picker ] 10 min.", "100%", "[picker ] 0 sec", "[picker ] Disabled.", "[ Start Programming fixtures ] (disabled)" })
                 Assert.Contains(shown, screen);
         }
@@ -51,7 +49,7 @@ namespace Dallenor.Tests
             Assert.Contains("Sent Successfully", output);
 
             var denied = Run("Camera", Vertex.Concat(new[] { "type PIN 123", "tap Start Programming", "wait 1", "tap Send", "wait 2" }).ToArray());
-            Assert.Contains("Can not access camera. Please review Smooth Path application permissions.", Last(denied));
+            Assert.Contains("Can not access camera. Please review Smooth Path application permissions.", Phone.LastScreen(denied));
             Assert.DoesNotContain("[light sensor]", denied);
         }
 
@@ -81,8 +79,8 @@ namespace Dallenor.Tests
                 "tap try VLP", "wait 1", "tap Try VLP", "type PIN 12", "tap OK", "tap Ok", "tap Try VLP", "type PIN 123", "tap OK", "wait 12", "tap Stop", "wait 2");
             Assert.Contains("Pin number is too short.", At(output, "tap Ok"));
             Assert.Contains("[light sensor] bytes: 0x55 0xF0 0x0F 0x00 0x7B 0x00 0xFF 0x00 0xFF\n", output);
-            Assert.Contains("/ Settings ==", Last(output));
-            Assert.Contains("Security Access", Last(output));
+            Assert.Contains("/ Settings ==", Phone.LastScreen(output));
+            Assert.Contains("Security Access", Phone.LastScreen(output));
         }
     }
 

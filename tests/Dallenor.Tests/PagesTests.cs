@@ -13,7 +13,7 @@ namespace Dallenor.Tests
     [Collection("Phone")]
     public class PagesTests
     {
-        static readonly Dictionary<string, string> alice = new Dictionary<string, string> { ["DALLENOR_ACCOUNT"] = "alice" };
+        static readonly Dictionary<string, string> alice = Phone.As("alice");
 
         [Fact]
         public void AboutShowsTheVersionAndOpensItsLinks()

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 
 namespace Dallenor.Tests
@@ -22,6 +23,19 @@ namespace Dallenor.Tests
             while (!File.Exists(Path.Combine(dir, "Dallenor.sln"))) dir = Path.GetDirectoryName(dir);
             return dir;
         }
+
+        /// <summary>The environment that makes the sign-in stand-in sign in this account.</summary>
+        public static Dictionary<string, string> As(string account, bool forgotPassword = false) => new Dictionary<string, string>
+            { ["DALLENOR_ACCOUNT"] = account, ["DALLENOR_FORGOT_PASSWORD"] = forgotPassword ? "1" : "" };
+
+        /// <summary>The last screen the phone printed.</summary>
+        public static string LastScreen(string output) => output.Substring(output.LastIndexOf("== "));
+
+        /// <summary>A token as the sign-in stand-in issues it, for the user, expiring at exp (unix seconds).</summary>
+        public static string Token(string user, long exp) =>
+            B64("{}") + "." + B64("{\"sub\":\"" + user + "\",\"exp\":" + exp + "}") + ".";
+
+        static string B64(string s) => Convert.ToBase64String(Encoding.UTF8.GetBytes(s)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
 
         public static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "dallenor-test-" + Guid.NewGuid().ToString("N"));
 
@@ -59,6 +73,16 @@ namespace Dallenor.Tests
                     try { client.GetAsync(Url + "api/version").Wait(); return; }
                     catch (AggregateException) { Thread.Sleep(100); }
                 }
+            }
+
+            /// <summary>Reads (json null) or writes a table of the user's, as another phone of theirs would.</summary>
+            public string Table(string user, string table, string json = null)
+            {
+                using var client = new System.Net.Http.HttpClient();
+                client.DefaultRequestHeaders.Add("Authorization", "bearer " + Token(user, 4102444800));
+                var response = json == null ? client.GetAsync(Url + "tables/" + table).Result
+                    : client.PostAsync(Url + "tables/" + table, new System.Net.Http.StringContent(json, Encoding.UTF8, "application/json")).Result;
+                return response.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
             }
 
             public void Dispose() => process.Kill(true);

@@ -1,35 +1,25 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
-using System.Text;
 using Xunit;
 
 namespace Dallenor.Tests
 {
     public class SignInTests
     {
-        internal static Dictionary<string, string> As(string account, bool forgotPassword = false) => new Dictionary<string, string>
-            { ["DALLENOR_ACCOUNT"] = account, ["DALLENOR_FORGOT_PASSWORD"] = forgotPassword ? "1" : "" };
-
         /// <summary>Stores a profile of the user's in the backend, as another phone of theirs would have.</summary>
         internal static void AddProfile(Phone.Backend backend, string user, string name)
-        {
-            static string b64(string s) => Convert.ToBase64String(Encoding.UTF8.GetBytes(s)).TrimEnd('=');
-            using var client = new HttpClient();
-            client.DefaultRequestHeaders.Add("Authorization", "Bearer " + b64("{}") + "." + b64("{\"sub\":\"" + user + "\",\"exp\":4102444800}") + ".");
-            client.PostAsync(backend.Url + "tables/Profile", new StringContent("{\"Name\":\"" + name + "\",\"SensorId\":1}", Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
-        }
+            => backend.Table(user, "Profile", "{\"Name\":\"" + name + "\",\"SensorId\":1}");
 
         [Fact]
         public void SignInOpensTheMainPage()
         {
             using var backend = new Phone.Backend();
-            var screen = Phone.Run(Phone.NewDataFolder(), backend.Url, As("alice"), "wait 2", "tap Sign in", "wait 3", "tap menu");
+            var screen = Phone.Run(Phone.NewDataFolder(), backend.Url, Phone.As("alice"), "wait 2", "tap Sign in", "wait 3", "tap menu");
             Assert.Contains("Start VLP Programming", screen);
             Assert.Contains("Alice Archer\n  - Sensors\n  - Saved Profiles\n  - My Account\n  - About VLP\n  Logout", screen);
 
-            var cancelled = Phone.Run(Phone.NewDataFolder(), backend.Url, As(""), "wait 2", "tap Sign in", "wait 3");
+            var cancelled = Phone.Run(Phone.NewDataFolder(), backend.Url, Phone.As(""), "wait 2", "tap Sign in", "wait 3");
             Assert.Contains("[sign-in] B2C_1_SignInUp: cancelled", cancelled);
             Assert.DoesNotContain("[menu]", cancelled);
         }
@@ -38,7 +28,7 @@ namespace Dallenor.Tests
         public void SignUpOpensTheMainPage()
         {
             using var backend = new Phone.Backend();
-            var screen = Phone.Run(Phone.NewDataFolder(), backend.Url, As("demo"), "wait 2", "tap Sign up", "wait 3", "tap menu");
+            var screen = Phone.Run(Phone.NewDataFolder(), backend.Url, Phone.As("demo"), "wait 2", "tap Sign up", "wait 3", "tap menu");
             Assert.Contains("[sign-in] B2C_1_SignUp: demo", screen);
             Assert.Contains("Dana Demo", screen);
         }
@@ -47,7 +37,7 @@ namespace Dallenor.Tests
         public void ForgottenPasswordRunsTheResetAndSignsIn()
         {
             using var backend = new Phone.Backend();
-            var screen = Phone.Run(Phone.NewDataFolder(), backend.Url, As("alice", true), "wait 2", "tap Sign in", "wait 3");
+            var screen = Phone.Run(Phone.NewDataFolder(), backend.Url, Phone.As("alice", true), "wait 2", "tap Sign in", "wait 3");
             Assert.Contains("[sign-in] B2C_1_SignInUp: alice\n[sign-in] B2C_1_PwdReset: alice", screen);
             Assert.Contains("Start VLP Programming", screen);
         }
@@ -57,8 +47,8 @@ namespace Dallenor.Tests
         {
             using var backend = new Phone.Backend();
             var phone = Phone.NewDataFolder();
-            Phone.Run(phone, backend.Url, As("alice"), "wait 2", "tap Sign in", "wait 3");
-            var screen = Phone.Run(phone, backend.Url, As(""), "wait 3", "tap menu");
+            Phone.Run(phone, backend.Url, Phone.As("alice"), "wait 2", "tap Sign in", "wait 3");
+            var screen = Phone.Run(phone, backend.Url, Phone.As(""), "wait 3", "tap menu");
             Assert.DoesNotContain("[ Sign in ]", screen);
             Assert.Contains("Alice Archer", screen);
         }
@@ -67,7 +57,7 @@ namespace Dallenor.Tests
         public void MyAccountShowsTheUserAndRunsItsPolicies()
         {
             using var backend = new Phone.Backend();
-            var screen = Phone.Run(Phone.NewDataFolder(), backend.Url, As("alice"), "wait 2", "tap Sign in", "wait 3", "tap menu",
+            var screen = Phone.Run(Phone.NewDataFolder(), backend.Url, Phone.As("alice"), "wait 2", "tap Sign in", "wait 3", "tap menu",
                 "tap My Account", "wait 2", "tap Edit Profile", "wait 2", "tap Reset Password", "wait 2");
             Assert.Contains("Last Name\n  Archer\n  First Name\n  Alice\n  Display Name\n  Alice Archer\n  Email\n  alice@example.com", screen);
             Assert.Contains("[sign-in] B2C_1_Profile: alice", screen);
@@ -80,12 +70,12 @@ namespace Dallenor.Tests
             using var backend = new Phone.Backend();
             AddProfile(backend, "alice", "Hallway");
             var phone = Phone.NewDataFolder();
-            var screen = Phone.Run(phone, backend.Url, As("alice"), "wait 2", "tap Sign in", "wait 3", "tap menu", "tap Saved Profiles", "wait 3",
+            var screen = Phone.Run(phone, backend.Url, Phone.As("alice"), "wait 2", "tap Sign in", "wait 3", "tap menu", "tap Saved Profiles", "wait 3",
                 "tap menu", "tap Logout", "wait 1");
             Assert.Contains("Hallway", screen);
             Assert.Contains("[ Sign in ]", screen.Split("> tap Logout")[1]);
 
-            var next = Phone.Run(phone, backend.Url, As("demo"), "wait 3", "tap Sign in", "wait 3", "tap menu", "tap Saved Profiles", "wait 3");
+            var next = Phone.Run(phone, backend.Url, Phone.As("demo"), "wait 3", "tap Sign in", "wait 3", "tap menu", "tap Saved Profiles", "wait 3");
             Assert.DoesNotContain("[menu]", next.Split("> tap Sign in")[0]);
             Assert.Contains("Dana Demo", next);
             Assert.DoesNotContain("Hallway", next);
@@ -96,13 +86,13 @@ namespace Dallenor.Tests
         {
             using var backend = new Phone.Backend();
             File.WriteAllText(Path.Combine(backend.DataFolder, "version.json"), "{ \"apiVersion\": 2, \"appVersion\": \"1.0.0\" }");
-            var screen = Phone.Run(Phone.NewDataFolder(), backend.Url, As("alice"), "wait 3", "tap Download", "wait 2");
+            var screen = Phone.Run(Phone.NewDataFolder(), backend.Url, Phone.As("alice"), "wait 3", "tap Download", "wait 2");
             Assert.Contains("A new version of the service is available.", screen);
             Assert.Contains("[ Support ]", screen.Split("> tap Download")[1]);
             Assert.DoesNotContain("[ Sign in ]", screen.Split("> tap Download")[1]);
 
             File.WriteAllText(Path.Combine(backend.DataFolder, "version.json"), "{ \"apiVersion\": 1, \"appVersion\": \"1.0.1\" }");
-            screen = Phone.Run(Phone.NewDataFolder(), backend.Url, As("alice"), "wait 3", "tap Download", "wait 2");
+            screen = Phone.Run(Phone.NewDataFolder(), backend.Url, Phone.As("alice"), "wait 3", "tap Download", "wait 2");
             Assert.Contains("A new version of the application is available.", screen);
         }
     }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using System.Text.Json.Nodes;
 using Microsoft.Data.Sqlite;
 using Xunit;
@@ -16,34 +14,16 @@ namespace Dallenor.Tests
     /// </summary>
     public class SyncTests
     {
-        static Dictionary<string, string> As(string account) => new Dictionary<string, string> { ["DALLENOR_ACCOUNT"] = account };
 
         static readonly string[] SignIn = { "wait 2", "tap Sign in", "wait 3" };
         static readonly string[] SavedProfiles = { "wait 3", "tap menu", "tap Saved Profiles", "wait 3" };
-
-        static string Last(string output) => output.Substring(output.LastIndexOf("== "));
 
         /// <summary>The screen shown when the given command (counted from 0) was typed.</summary>
         static string Before(string output, int command)
         {
             var at = -1;
             for (var i = 0; i <= command; i++) at = output.IndexOf("\n> ", at + 1);
-            return Last(output.Substring(0, at));
-        }
-
-        static string Token(string user, long exp) =>
-            B64("{}") + "." + B64("{\"sub\":\"" + user + "\",\"exp\":" + exp + "}") + ".";
-
-        static string B64(string s) => Convert.ToBase64String(Encoding.UTF8.GetBytes(s)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-
-        /// <summary>Reads (json null) or writes a table of alice's on the backend replacement, as another phone of hers would.</summary>
-        static string Api(Phone.Backend backend, string table, string json = null)
-        {
-            using var client = new HttpClient();
-            client.DefaultRequestHeaders.Add("Authorization", "bearer " + Token("alice", 4102444800));
-            var response = json == null ? client.GetAsync(backend.Url + "tables/" + table).Result
-                : client.PostAsync(backend.Url + "tables/" + table, new StringContent(json, Encoding.UTF8, "application/json")).Result;
-            return response.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
+            return Phone.LastScreen(output.Substring(0, at));
         }
 
         [Fact]
@@ -51,17 +31,17 @@ namespace Dallenor.Tests
         {
             using var backend = new Phone.Backend();
             var phone = Phone.NewDataFolder();
-            var first = Phone.Run(phone, backend.Url, As("alice"), "wait 2", "tap Sign in", "wait 3", "tap Edit", "tap ic_minus", "tap ic_up", "tap Save", "wait 2");
+            var first = Phone.Run(phone, backend.Url, Phone.As("alice"), "wait 2", "tap Sign in", "wait 3", "tap Edit", "tap ic_minus", "tap ic_up", "tap Save", "wait 2");
             Assert.Contains("- Wall Mount On/Off | WSX PDT Series | Start VLP Programming\n  - Cabinet Multi", first);
             Assert.DoesNotContain("MSD, nES Series", first);
             const string order = "- Ceiling | CM PDT, CMR PDT Series | Start VLP Programming\n  - Cabinet Multi | WSX PDT D Series";
-            foreach (var screen in new[] { Phone.Run(phone, backend.Url, As("alice"), "wait 3"), Phone.Run(Phone.NewDataFolder(), backend.Url, As("alice"), SignIn) })
+            foreach (var screen in new[] { Phone.Run(phone, backend.Url, Phone.As("alice"), "wait 3"), Phone.Run(Phone.NewDataFolder(), backend.Url, Phone.As("alice"), SignIn) })
             {
-                Assert.Contains(order, Last(screen));
-                Assert.DoesNotContain("Wall Mount", Last(screen));
+                Assert.Contains(order, Phone.LastScreen(screen));
+                Assert.DoesNotContain("Wall Mount", Phone.LastScreen(screen));
             }
 
-            var demo = Last(Phone.Run(Phone.NewDataFolder(), backend.Url, As("demo"), SignIn));
+            var demo = Phone.LastScreen(Phone.Run(Phone.NewDataFolder(), backend.Url, Phone.As("demo"), SignIn));
             Assert.Contains("MSD, nES Series", demo);
             Assert.Contains("CMB, CMRB Series", demo);
         }
@@ -71,11 +51,11 @@ namespace Dallenor.Tests
         {
             using var backend = new Phone.Backend();
             var phone = Phone.NewDataFolder();
-            Phone.Run(phone, backend.Url, As("alice"), "wait 2", "tap Sign in", "wait 3", "tap Wall Mount", "wait 2", "tap Edit",
+            Phone.Run(phone, backend.Url, Phone.As("alice"), "wait 2", "tap Sign in", "wait 3", "tap Wall Mount", "wait 2", "tap Edit",
                 "tap ic_minus", "tap ic_up", "tap Save", "wait 2");
             foreach (var data in new[] { phone, Phone.NewDataFolder() })
             {
-                var screen = Last(Phone.Run(data, backend.Url, As("alice"), "wait 2", "tap Sign in", "wait 3", "tap Wall Mount", "wait 2"));
+                var screen = Phone.LastScreen(Phone.Run(data, backend.Url, Phone.As("alice"), "wait 2", "tap Sign in", "wait 3", "tap Wall Mount", "wait 2"));
                 Assert.Contains("  On Mode Dimming", screen);
                 Assert.True(screen.IndexOf("On Mode Dimming") < screen.IndexOf("Security Access"));
                 Assert.DoesNotContain("On-Off Delay", screen);
@@ -86,49 +66,49 @@ namespace Dallenor.Tests
         public void SaveProfileSavesItWithItsSettingsAndRefusesANameInUse()
         {
             using var backend = new Phone.Backend();
-            var output = Phone.Run(Phone.NewDataFolder(), backend.Url, As("alice"), "wait 2", "tap Sign in", "wait 3", "tap Wall Mount", "wait 2",
+            var output = Phone.Run(Phone.NewDataFolder(), backend.Url, Phone.As("alice"), "wait 2", "tap Sign in", "wait 3", "tap Wall Mount", "wait 2",
                 "type PIN 123", "tap Start Programming", "wait 1", "tap Save Profile", "wait 2", "type \"E.g\" Night", "tap Save New Profile", "wait 2",
                 "tap Save Profile", "wait 2", "type \"E.g\" NIGHT", "tap Save New Profile", "wait 2");
             Assert.Contains("[entry E.g Night or Day] \n  [ Save New Profile ] (disabled)", output);
-            Assert.Contains("Unable to create new profile. Attempted to save over an existing profile.", Last(output));
-            var profile = JsonNode.Parse(Api(backend, "Profile")).AsArray();
+            Assert.Contains("Unable to create new profile. Attempted to save over an existing profile.", Phone.LastScreen(output));
+            var profile = JsonNode.Parse(backend.Table("alice", "Profile")).AsArray();
             Assert.Equal("Night", (string)Assert.Single(profile)["Name"]);
-            Assert.Contains("\"ProfileId\":\"" + (string)profile[0]["id"] + "\",\"Key\":\"pin\"", Api(backend, "ProfileSetting"));
+            Assert.Contains("\"ProfileId\":\"" + (string)profile[0]["id"] + "\",\"Key\":\"pin\"", backend.Table("alice", "ProfileSetting"));
         }
 
         [Fact]
         public void SavedProfilesAreGroupedBySensorAndNarrowedBySearchAndFilters()
         {
             using var backend = new Phone.Backend();
-            Api(backend, "Profile", "{\"Name\":\"Night\",\"Type\":0,\"SensorId\":2}");
-            Api(backend, "Profile", "{\"Name\":\"Morning\",\"Type\":1,\"SensorId\":0}");
-            var output = Phone.Run(Phone.NewDataFolder(), backend.Url, As("alice"), "wait 2", "tap Sign in", "wait 3", "tap menu", "tap Saved Profiles", "wait 3",
+            backend.Table("alice", "Profile", "{\"Name\":\"Night\",\"Type\":0,\"SensorId\":2}");
+            backend.Table("alice", "Profile", "{\"Name\":\"Morning\",\"Type\":1,\"SensorId\":0}");
+            var output = Phone.Run(Phone.NewDataFolder(), backend.Url, Phone.As("alice"), "wait 2", "tap Sign in", "wait 3", "tap menu", "tap Saved Profiles", "wait 3",
                 "tap ic_bluetooth_filter", "wait 1", "tap ic_bluetooth_filter", "tap ic_bold_filter", "wait 1", "tap ic_bold_filter", "type Search nig", "wait 1",
                 "type Search xyz", "wait 1");
             Assert.Contains("- WSX PDT Series\n  - Night\n  - HALEON / LSX Series\n  - Morning", Before(output, 6));
             Assert.DoesNotContain("Night", Before(output, 8));
             Assert.DoesNotContain("Morning", Before(output, 11));
             Assert.DoesNotContain("Morning", Before(output, 14));
-            Assert.Contains("Save a sensor profile to see it here!", Last(output));
+            Assert.Contains("Save a sensor profile to see it here!", Phone.LastScreen(output));
         }
 
         [Fact]
         public void OverviewDuplicatesAndDeletesAProfile()
         {
             using var backend = new Phone.Backend();
-            var id = (string)JsonNode.Parse(Api(backend, "Profile", "{\"Name\":\"Night\",\"Type\":0,\"SensorId\":2}"))["id"];
-            Api(backend, "ProfileSetting", "{\"ProfileId\":\"" + id + "\",\"Key\":\"pin\",\"Value\":\"233\"}");
-            var output = Phone.Run(Phone.NewDataFolder(), backend.Url, As("alice"), "wait 2", "tap Sign in", "wait 3", "tap menu", "tap Saved Profiles", "wait 3",
+            var id = (string)JsonNode.Parse(backend.Table("alice", "Profile", "{\"Name\":\"Night\",\"Type\":0,\"SensorId\":2}"))["id"];
+            backend.Table("alice", "ProfileSetting", "{\"ProfileId\":\"" + id + "\",\"Key\":\"pin\",\"Value\":\"233\"}");
+            var output = Phone.Run(Phone.NewDataFolder(), backend.Url, Phone.As("alice"), "wait 2", "tap Sign in", "wait 3", "tap menu", "tap Saved Profiles", "wait 3",
                 "tap Night", "wait 2", "tap Duplicate", "wait 2", "type \"E.g\" Copy", "type PIN 456", "tap Save New Profile", "wait 2",
                 "tap Night", "wait 2", "tap Delete", "tap Delete", "wait 2");
             Assert.Contains("Night\n  PIN(4 digits)\n  233", output);
             Assert.Contains("Do you want to delete \"Night\"?", output);
-            Assert.DoesNotContain("Night", Last(output));
-            var profiles = Api(backend, "Profile");
+            Assert.DoesNotContain("Night", Phone.LastScreen(output));
+            var profiles = backend.Table("alice", "Profile");
             Assert.Contains("\"Name\":\"Night\",\"Type\":0,\"SensorId\":2,\"id\":\"" + id + "\",\"updatedAt\":", profiles);
             Assert.Contains("\"deleted\":true", profiles);
             Assert.Contains("\"Name\":\"Copy\"", profiles);
-            Assert.Contains("\"Key\":\"pin\",\"Value\":\"456\"", Api(backend, "ProfileSetting"));
+            Assert.Contains("\"Key\":\"pin\",\"Value\":\"456\"", backend.Table("alice", "ProfileSetting"));
         }
 
         [Fact]
@@ -137,10 +117,10 @@ namespace Dallenor.Tests
             using var backend = new Phone.Backend();
             var phone = Phone.NewDataFolder();
             string[] fixtures = { "wait 3", "tap Start BLE Programming", "wait 1", "tap Smart Hub", "wait 2", "type PIN 123456", "tap Start Programming", "wait 5" };
-            Phone.Run(phone, backend.Url, As("alice"), new[] { "wait 2", "tap Sign in" }.Concat(fixtures).Concat(new[] {
+            Phone.Run(phone, backend.Url, Phone.As("alice"), new[] { "wait 2", "tap Sign in" }.Concat(fixtures).Concat(new[] {
                 "tap (ic_arrow) SmartHub01234", "wait 1", "type Name Lobby", "tap Done", "wait 2" }).ToArray());
-            Assert.Contains("\"OriginalName\":\"SmartHub01234\",\"CustomName\":\"Lobby\"", Api(backend, "BLEDeviceName"));
-            var screen = Last(Phone.Run(phone, backend.Url, As("alice"), fixtures));
+            Assert.Contains("\"OriginalName\":\"SmartHub01234\",\"CustomName\":\"Lobby\"", backend.Table("alice", "BLEDeviceName"));
+            var screen = Phone.LastScreen(Phone.Run(phone, backend.Url, Phone.As("alice"), fixtures));
             Assert.Contains("Lobby\n  [ Identify ]", screen);
             Assert.DoesNotContain("SmartHub01234", screen);
         }
@@ -150,24 +130,24 @@ namespace Dallenor.Tests
         {
             using var backend = new Phone.Backend();
             var phone = Phone.NewDataFolder();
-            Phone.Run(phone, backend.Url, As("alice"), SignIn);
-            var offline = Phone.Run(phone, "http://127.0.0.1:9/", As("alice"), "wait 2", "tap Edit", "tap ic_minus", "tap Save", "wait 2");
-            Assert.DoesNotContain("Wall Mount", Last(offline));
+            Phone.Run(phone, backend.Url, Phone.As("alice"), SignIn);
+            var offline = Phone.Run(phone, "http://127.0.0.1:9/", Phone.As("alice"), "wait 2", "tap Edit", "tap ic_minus", "tap Save", "wait 2");
+            Assert.DoesNotContain("Wall Mount", Phone.LastScreen(offline));
             Assert.Contains("\"AzurePushFailed\": true", File.ReadAllText(Path.Combine(phone, "Documents", "settings.json")));
-            Assert.Equal("[]", Api(backend, "SensorOrder"));
+            Assert.Equal("[]", backend.Table("alice", "SensorOrder"));
 
-            Phone.Run(phone, backend.Url, As("alice"), "wait 3");
-            Assert.Contains("\"SensorId\":2,\"Order\":7,\"Visible\":false", Api(backend, "SensorOrder"));
+            Phone.Run(phone, backend.Url, Phone.As("alice"), "wait 3");
+            Assert.Contains("\"SensorId\":2,\"Order\":7,\"Visible\":false", backend.Table("alice", "SensorOrder"));
         }
 
         [Fact]
         public void LaterPullsTakeOnlyNewerRowsAndARejectedTokenLeadsToASilentSignInAndAFullPull()
         {
             using var backend = new Phone.Backend();
-            Api(backend, "Profile", "{\"Name\":\"Hallway\",\"Type\":0,\"SensorId\":2}");
-            Api(backend, "Profile", "{\"Name\":\"Porch\",\"Type\":0,\"SensorId\":2}");
+            backend.Table("alice", "Profile", "{\"Name\":\"Hallway\",\"Type\":0,\"SensorId\":2}");
+            backend.Table("alice", "Profile", "{\"Name\":\"Porch\",\"Type\":0,\"SensorId\":2}");
             var phone = Phone.NewDataFolder();
-            Assert.Contains("Hallway", Phone.Run(phone, backend.Url, As("alice"), new[] { "wait 2", "tap Sign in" }.Concat(SavedProfiles).ToArray()));
+            Assert.Contains("Hallway", Phone.Run(phone, backend.Url, Phone.As("alice"), new[] { "wait 2", "tap Sign in" }.Concat(SavedProfiles).ToArray()));
             // The service changes the older row but keeps its time: a pull since the last one does not see it.
             using (var db = new SqliteConnection("Data Source=" + Path.Combine(backend.DataFolder, "rows.db")))
             {
@@ -176,19 +156,19 @@ namespace Dallenor.Tests
                 command.CommandText = "UPDATE rows SET json = replace(json, 'Hallway', 'Lobby')";
                 command.ExecuteNonQuery();
             }
-            Assert.Contains("Hallway", Last(Phone.Run(phone, backend.Url, As("alice"), SavedProfiles)));
+            Assert.Contains("Hallway", Phone.LastScreen(Phone.Run(phone, backend.Url, Phone.As("alice"), SavedProfiles)));
 
             // The token the app holds runs out during the next run; the sign-in cache holds a newer one.
             var settings = Path.Combine(phone, "Documents", "settings.json");
             var values = JsonNode.Parse(File.ReadAllText(settings));
             var expires = DateTimeOffset.UtcNow.AddSeconds(6);
-            values["UserToken"] = Token("alice", expires.ToUnixTimeSeconds());
+            values["UserToken"] = Phone.Token("alice", expires.ToUnixTimeSeconds());
             values["UserTokenExpire"] = expires.ToString("o");
             File.WriteAllText(settings, values.ToJsonString());
-            var output = Phone.Run(phone, backend.Url, As("alice"), new[] { "wait 8", "tap menu", "tap Saved Profiles", "wait 3", "tap menu", "tap Sensors" }
+            var output = Phone.Run(phone, backend.Url, Phone.As("alice"), new[] { "wait 8", "tap menu", "tap Saved Profiles", "wait 3", "tap menu", "tap Sensors" }
                 .Concat(SavedProfiles).ToArray());
             Assert.DoesNotContain("[sign-in]", output);
-            Assert.Contains("Lobby", Last(output));
+            Assert.Contains("Lobby", Phone.LastScreen(output));
         }
     }
 }
