@@ -36,6 +36,16 @@ public class BleRuleTests
         Assert.Equal(expected, info == null ? null : $"{info.OriginalName}|{info.CustomName}|{info.IsNameChangingSupported}");
     }
 
+    // The custom part is cut to 11 characters and keeps the digits after a dash; "SensorSwitch" is the original name.
+    [Theory]
+    [InlineData("SensorSwitch00042", "ConferenceRoomA", "ConferenceR-00042")]
+    [InlineData("SensorSwitch00107", "SensorSwitch", "SensorSwitch00107")]
+    [InlineData("Lobby", "Hall", "Hall")]
+    public void ANewFirmwareNameKeepsTheFixtureDigits(string previousName, string name, string expected)
+    {
+        Assert.Equal(expected, BLEProfile.FormatNewFirmwareName(previousName, name));
+    }
+
     class Trim : ICharacteristic
     {
         public Trim(string uuid, string name, byte level, List<string> log) { Uuid = uuid; Name = name; this.level = level; this.log = log; }

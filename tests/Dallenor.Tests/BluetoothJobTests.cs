@@ -71,11 +71,15 @@ namespace Dallenor.Tests
         public void RenameWritesNewFirmwareAndKeepsACustomNameForOldFirmware()
         {
             var output = Run("alice", Programming.Concat(new[] { "type PIN 123456", "tap On-Off Delay", "tap Start Programming", "wait 4",
+                "tap (ic_arrow) SensorSwitch00042", "tap Done", "wait 2", "tap (ic_arrow) Lobby-00107", "tap Done", "wait 2",
                 "tap (ic_arrow) Lobby-00107", "tap (ic_times_circle)", "type Name \"Main Hall East\"", "tap Done", "wait 3",
                 "tap (ic_arrow) SmartHub01234", "type Name \"Back door\"", "tap Done", "wait 2" }).ToArray());
             Assert.Contains("toolbar: [Done (disabled)]", output);
             Assert.Contains("[fixture Lobby-00107] renamed to Main Hall E-00107", output);
             Assert.DoesNotContain("[fixture SmartHub01234]", output);
+            // Done with the name unchanged closes the page without connecting.
+            Assert.DoesNotContain("[fixture SensorSwitch00042]", output);
+            Assert.Single(Regex.Matches(output, @"\[fixture Lobby-00107\] connected"));
             var screen = Phone.LastScreen(output);
             Assert.Contains("Main Hall E-00107", screen);
             Assert.Contains("Back door", screen);

@@ -29,14 +29,19 @@ namespace Dallenor.Tests
         {
             var output = Run("", Vertex.Concat(new[] { "type PIN 123", "tap On-Off Delay", "tap 10 min.", "tap 5 min.",
                 "tap Trim High", "type \"Trim High\" 80", "tap Idle Time", "tap 0 sec", "tap 2.5 min.",
-                "tap Mode", "tap Disabled.", "tap On-Off + ADC.", "tap Clear", "tap Clear", "wait 1" }).ToArray());
-            Assert.Contains("[ Start Programming fixtures ] (disabled)", At(output, "type PIN"));
-            var set = At(output, "tap Clear");
+                "tap Mode", "tap Disabled.", "tap On-Off + ADC.", "tap Clear", "tap Clear", "wait 1",
+                "type PIN 123", "tap Clear", "tap Clear", "wait 1" }).ToArray());
+            var ticked = output.Substring(0, output.LastIndexOf("\n> type PIN"));
+            Assert.Contains("[ Start Programming fixtures ] (disabled)", At(ticked, "type PIN"));
+            var set = At(ticked, "tap Clear");
             foreach (var shown in new[] { "[entry ] 3", "[picker ] 5 min.\n", "80%", "[picker ] 2.5 min.\n", "[picker ] On-Off + ADC.\n", "[ Start Programming fixtures ]\n", "-- dialog: Clear Setting --" })
                 Assert.Contains(shown, set);
-            var screen = Phone.LastScreen(output);
+            var screen = Phone.LastScreen(ticked);
             foreach (var shown in new[] { "[picker ] 10 min.", "100%", "[picker ] 0 sec", "[picker ] Disabled.", "[ Start Programming fixtures ] (disabled)" })
                 Assert.Contains(shown, screen);
+            // With only the PIN typed, nothing but Clear itself can turn Start off again.
+            Assert.Contains("[ Start Programming fixtures ]\n", At(output, "tap Clear"));
+            Assert.Contains("[ Start Programming fixtures ] (disabled)", Phone.LastScreen(output));
         }
 
         [Fact]

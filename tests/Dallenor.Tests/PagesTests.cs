@@ -23,7 +23,7 @@ namespace Dallenor.Tests
                 "tap Terms", "back", "tap Contact", "tap Problem Report", "back", "tap Sign in", "wait 2", "tap menu", "tap About", "wait 1");
             Assert.Contains("[web] https://www.lighting-vendor.example/privacy-policy", screen);
             Assert.Contains("[web] https://www.lighting-vendor.example/site-terms", screen);
-            Assert.Contains("[phone] opened tel:", screen);
+            Assert.Contains("[phone] opened tel:+1-555-0100", screen);
             Assert.Contains("[HockeyApp] feedback screen opened", screen);
             Assert.Contains("Version\n  1.0.0", screen.Split("> tap Privacy Policy")[0]);
             Assert.Contains("== Smooth Path ==\ntoolbar: [menu]\n  General\n  Version\n  1.0.0", screen.Split("> tap About")[1]);

@@ -102,6 +102,10 @@ namespace Dallenor.Tests
                 "tap Night", "wait 2", "tap Duplicate", "wait 2", "type \"E.g\" Copy", "type PIN 456", "tap Save New Profile", "wait 2",
                 "tap Night", "wait 2", "tap Delete", "tap Delete", "wait 2");
             Assert.Contains("Night\n  PIN(4 digits)\n  233", output);
+            // Saving the duplicate closes the overview too: the list shows, with the copy in it.
+            var saved = Phone.LastScreen(output.Substring(0, output.LastIndexOf("\n> tap Night")));
+            Assert.StartsWith("== Access your saved profiles. ==", saved);
+            Assert.Contains("- Copy", saved);
             Assert.Contains("Do you want to delete \"Night\"?", output);
             Assert.DoesNotContain("Night", Phone.LastScreen(output));
             var profiles = backend.Table("alice", "Profile");

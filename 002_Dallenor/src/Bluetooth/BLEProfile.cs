@@ -323,11 +323,13 @@ namespace Dallenor.Bluetooth
 
 	    /// <summary>
 	    /// Builds the name to write. The custom part is cut to 11 characters, then the previous
-	    /// name's five-digit suffix is added after a dash.
+	    /// name's five-digit suffix is added after a dash. "SensorSwitch" takes the suffix back
+	    /// with no dash, which is the fixture's original name.
 	    /// </summary>
 	    public static string FormatNewFirmwareName(string previousName, string newName)
 	    {
-			// if SensorSwitchXXXXX then don't touch
+			// SensorSwitch takes back the previous name's digits; if SensorSwitchXXXXX then don't touch
+			if (newName == NEW_FIRMWARE_ORIGINAL_NAME) newName += new Regex(NEW_FIRMWARE_NAME_PATTERN).Match(previousName).Groups[2].Value;
 		    if (new Regex(@"(^SensorSwitch)(\d{5})$", RegexOptions.IgnoreCase).Match(newName).Success)
 		    {
 			    return newName;

@@ -42,10 +42,11 @@ namespace Dallenor.ViewModels
             currentCustomName = device.DisplayName;
 
             // For name-changing firmware, the editable field shows the display name with the
-            // digits stripped by BLEProfile, so the user edits only the custom part.
+            // digits stripped by BLEProfile, so the user edits only the custom part; Done compares
+            // against that part.
             if(device.IsNameChangingSupported)
             {
-                sensorName = BLEProfile.GetNewFirmwareNameWithoutDigits(currentCustomName);
+                sensorName = currentCustomName = BLEProfile.GetNewFirmwareNameWithoutDigits(currentCustomName);
             }
             else
             {

@@ -1,6 +1,8 @@
 using Dallenor.Controls;
 using Dallenor.Exceptions;
 using Dallenor.Models;
+using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
@@ -56,6 +58,12 @@ namespace Dallenor.ViewModels
         {
             if (result)
             {
+                // The callback runs once this page has closed and the page below it shows again:
+                // only a page that is shown and on top can pop itself.
+                var below = navigation.NavigationStack.Reverse().Skip(1).FirstOrDefault();
+                EventHandler appeared = null;
+                appeared = (s, e) => { if (below != null) below.Appearing -= appeared; callback?.Invoke(); };
+                if (below != null) below.Appearing += appeared;
                 // The pop must match how the page was opened: modal pages are closed with
                 // PopModalAsync, pushed pages with PopAsync.
                 if (modalWindow)
@@ -66,9 +74,7 @@ namespace Dallenor.ViewModels
                 {
                     View.PopAsync();
                 }
-                // The callback runs after the pop is started, not after it completes, because the
-                // pop is not awaited.
-                callback?.Invoke();
+                if (below == null) appeared(this, EventArgs.Empty);
             }
         }
 

@@ -730,8 +730,9 @@ namespace Dallenor.ViewModels
             autoCalibrateEnabled = false;
             // An empty property name tells bindings that every property changed. The backing
             // fields are set directly so that no per-setter events or cascades fire while the
-            // profile is only partly reset.
+            // profile is only partly reset; the options-changed event fires once, after the reset.
             onPropertyChanged(string.Empty);
+            OptionsChangedEvent?.Invoke();
         }
 
         public void OnPageSelected()
