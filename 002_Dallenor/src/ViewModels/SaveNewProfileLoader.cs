@@ -60,9 +60,9 @@ namespace Dallenor.ViewModels
             {
                 // The callback runs once this page has closed and the page below it shows again:
                 // only a page that is shown and on top can pop itself.
-                var below = navigation.NavigationStack.Reverse().Skip(1).FirstOrDefault();
+                var below = callback == null ? null : navigation.NavigationStack.Reverse().Skip(1).FirstOrDefault();
                 EventHandler appeared = null;
-                appeared = (s, e) => { if (below != null) below.Appearing -= appeared; callback?.Invoke(); };
+                appeared = (s, e) => { below.Appearing -= appeared; callback(); };
                 if (below != null) below.Appearing += appeared;
                 // The pop must match how the page was opened: modal pages are closed with
                 // PopModalAsync, pushed pages with PopAsync.
@@ -74,7 +74,7 @@ namespace Dallenor.ViewModels
                 {
                     View.PopAsync();
                 }
-                if (below == null) appeared(this, EventArgs.Empty);
+                if (below == null) callback?.Invoke();
             }
         }
 
