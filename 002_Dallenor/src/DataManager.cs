@@ -152,7 +152,7 @@ namespace Dallenor
                     {
                         await Application.Current.MainPage?.DisplayAlert(null, Localization.NewApiVersionDescription,
                             Localization.NewVersionButton);
-                        LogOut();
+                        await LogOut();
                         Application.Current.MainPage = NavigationFactory.CreateUpdateRequiredLanding();
                     }
                     else if (version.IsApplicationVersionNewer())
@@ -581,20 +581,20 @@ namespace Dallenor
             {
                 if (User != null)
                 {
-                    LogOut();
+                    await LogOut();
                 }
                 return false;
             }
         }
 
-        public void LogOut()
+        public async Task LogOut()
         {
             allowProgramaticallyTriggeredLogin = false;
             PublicClientApplication pca = new PublicClientApplication("https://login.microsoftonline.com/your-tenant.onmicrosoft.com", "YOUR_CLIENT_ID");
             pca.UserTokenCache.Clear("YOUR_CLIENT_ID");
 
             User = null;
-            ClearUserDatabase();
+            await ClearUserDatabase();
         }
 
         public bool IsDiagnosticsModeEnabled
@@ -606,7 +606,7 @@ namespace Dallenor
             }
         }
 
-        public void ClearUserDatabase()
+        public async Task ClearUserDatabase()
         {
             Settings.SetDatabasePurged(AzureDataType.PROFILES, true);
             Settings.SetDatabasePurged(AzureDataType.SENSORS_ORDER, true);
@@ -618,11 +618,11 @@ namespace Dallenor
             Settings.SetDatabasePulled(AzureDataType.SENSORS_SETTINGS_ORDER, false);
             Settings.SetDatabasePulled(AzureDataType.BLE_DEVICE_NAME, false);
 
-            profileTable.PurgeAsync();
-            profileSettingsTable.PurgeAsync();
-            sensorOrderTable.PurgeAsync();
-            sensorSettingsOrderTable.PurgeAsync();
-            bleDeviceNameTable.PurgeAsync();
+            await profileTable.PurgeAsync();
+            await profileSettingsTable.PurgeAsync();
+            await sensorOrderTable.PurgeAsync();
+            await sensorSettingsOrderTable.PurgeAsync();
+            await bleDeviceNameTable.PurgeAsync();
 
             InvalidateSensorOrdersCache();
 
@@ -660,8 +660,12 @@ namespace Dallenor
             {
                 await Task.Run(() =>
                 {
-                    authenticationResetEventSlim.Wait();
-                    authenticationResetEventSlim.Reset();
+                    // Wait and Reset under one lock, so two sign-ins cannot both pass.
+                    lock (authenticationResetEventSlim)
+                    {
+                        authenticationResetEventSlim.Wait();
+                        authenticationResetEventSlim.Reset();
+                    }
                 });
 
                 if (!triggeredByUser && !allowProgramaticallyTriggeredLogin)
@@ -736,7 +740,7 @@ namespace Dallenor
                 User = new User(result);
                 if (oldUser != null && oldUser.Id != User.Id)
                 {
-                    ClearUserDatabase();
+                    await ClearUserDatabase();
                 }
                 SyncFromAzureAsync(AzureDataType.PROFILES, createAzureProfilesSyncRunner(false), false, false);
                 SyncFromAzureAsync(AzureDataType.SENSORS_SETTINGS_ORDER, createAzureSensorSettingsOrderSyncRunner(), false, false);

@@ -241,6 +241,7 @@ namespace Android.Content.Res
     public class TypedArray : Java.Lang.Object
     {
         public Drawable GetDrawable(int index) => new Drawable();
+        public void Recycle() { }
     }
 }
 

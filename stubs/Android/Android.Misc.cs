@@ -60,7 +60,7 @@ namespace Android.Text
     [Flags]
     public enum InputTypes
     {
-        Null = 0, ClassText = 1, ClassNumber = 2, ClassPhone = 3,
+        Null = 0, ClassText = 1, ClassNumber = 2, ClassPhone = 3, MaskClass = 0xf, MaskVariation = 0xff0,
         TextVariationUri = 0x10, NumberVariationPassword = 0x10, TextVariationEmailAddress = 0x20, TextVariationPassword = 0x80,
         NumberFlagDecimal = 0x2000, TextFlagCapSentences = 0x4000, TextFlagNoSuggestions = 0x80000
     }

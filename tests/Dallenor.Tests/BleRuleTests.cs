@@ -118,4 +118,12 @@ public class BleRuleTests
         Assert.Equal(attempts, device.Connects);
         Assert.True((bool)type.GetProperty("IsError").GetValue(connection));
     }
+
+    /// <summary>A read, write or connect that fails before its timeout counts as no result.</summary>
+    [Fact]
+    public async Task AFailedTaskWithinTheTimeoutGivesNoResult()
+    {
+        Assert.Null(await Dallenor.Utils.TaskUtils.TaskWithTimeout(Task.FromException(new Exception("lost")), 5000));
+        Assert.Same(Task.CompletedTask, await Dallenor.Utils.TaskUtils.TaskWithTimeout(Task.CompletedTask, 5000));
+    }
 }

@@ -98,10 +98,14 @@ namespace Dallenor.Tests
             using var backend = new Phone.Backend();
             var id = (string)JsonNode.Parse(backend.Table("alice", "Profile", "{\"Name\":\"Night\",\"Type\":0,\"SensorId\":2}"))["id"];
             backend.Table("alice", "ProfileSetting", "{\"ProfileId\":\"" + id + "\",\"Key\":\"pin\",\"Value\":\"233\"}");
+            // A photocell mode with automatic calibration: the duplicate opens with both set.
+            backend.Table("alice", "ProfileSetting", "{\"ProfileId\":\"" + id + "\",\"Key\":\"photocell_mode\",\"Value\":\"0\"}");
+            backend.Table("alice", "ProfileSetting", "{\"ProfileId\":\"" + id + "\",\"Key\":\"photocell_mode_value\",\"Value\":\"3\"}");
             var output = Phone.Run(Phone.NewDataFolder(), backend.Url, Phone.As("alice"), "wait 2", "tap Sign in", "wait 3", "tap menu", "tap Saved Profiles", "wait 3",
                 "tap Night", "wait 2", "tap Duplicate", "wait 2", "type \"E.g\" Copy", "type PIN 456", "tap Save New Profile", "wait 2",
                 "tap Night", "wait 2", "tap Delete", "tap Delete", "wait 2");
-            Assert.Contains("Night\n  PIN(4 digits)\n  233", output);
+            Assert.Contains("Night\n  Mode\n  Inhibit Only.\n  Setting\n  Auto\n  PIN(4 digits)\n  233", output);
+            Assert.Contains("Set new calibration point\n  [x]", output);
             // Saving the duplicate closes the overview too: the list shows, with the copy in it.
             var saved = Phone.LastScreen(output.Substring(0, output.LastIndexOf("\n> tap Night")));
             Assert.StartsWith("== Access your saved profiles. ==", saved);

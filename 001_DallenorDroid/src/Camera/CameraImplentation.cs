@@ -46,9 +46,7 @@ namespace Dallenor.Droid.Camera
 				return false;
 
 			// A running preview with a dummy texture as target lets the torch stay lit without a
-			// visible surface.
-			camera.StartPreview();
-
+			// visible surface; the texture is set before the preview starts.
 			try
 			{
 				camera.SetPreviewTexture(new SurfaceTexture(0));
@@ -58,15 +56,24 @@ namespace Dallenor.Droid.Camera
 				// ignored
 			}
 
+			camera.StartPreview();
+
 			Android.Hardware.Camera.Parameters parameters = camera.GetParameters();
-			// A null flash mode means this camera has no flash.
+			// A null flash mode means this camera has no flash; the camera is released for other
+			// apps.
 			if (parameters.FlashMode == null)
+			{
+				Close();
 				return false;
+			}
 
 			IList<string> supportedFlashModes = parameters.SupportedFlashModes;
 			// A list holding only "off" also means no usable torch.
 			if (supportedFlashModes == null || supportedFlashModes.Count == 0 || supportedFlashModes.Count == 1 && supportedFlashModes[0] == "off")
+			{
+				Close();
 				return false;
+			}
 
 			// Both parameter sets are built once; Open must have returned true before either
 			// TurnFlashLight method is called.

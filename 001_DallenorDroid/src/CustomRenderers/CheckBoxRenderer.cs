@@ -22,6 +22,11 @@ namespace Dallenor.Droid.CustomRenderers {
         checkbox.SetButtonDrawable (Resource.Drawable.checkbox_selector);
         SetNativeControl (checkbox);
       }
+      // The native box starts from the element's state, also when a reused renderer gets a new
+      // element.
+      if (e.NewElement != null) {
+        Control.Checked = e.NewElement.Checked;
+      }
     }
 
     private void CheckedChanged (object sender, global::Android.Widget.CompoundButton.CheckedChangeEventArgs e) {

@@ -20,8 +20,9 @@ namespace Dallenor.Droid.CustomRenderers
 		{
 			base.OnElementPropertyChanged(sender, e);
 
-			// Reapplied after the base renderer, which sets its own size unit on FontSize changes.
-			if (e.PropertyName == Xamarin.Forms.Entry.FontSizeProperty.PropertyName)
+			// Reapplied after the base renderer, which sets its own size unit on font changes.
+			if (e.PropertyName == Xamarin.Forms.Entry.FontSizeProperty.PropertyName || e.PropertyName == Xamarin.Forms.Entry.FontAttributesProperty.PropertyName
+				|| e.PropertyName == Xamarin.Forms.Entry.FontFamilyProperty.PropertyName)
 				changeFontSizeUnit();
 		}
 

@@ -61,6 +61,7 @@ namespace Dallenor.Droid.CustomRenderers {
       // layout.
       currentToolbar = toolbarField.GetValue (this) as DallenorToolbar;
       detachEvents (e.OldElement);
+      detachEventsFromCurrentPage ();
 
       if (e.NewElement != null) {
         e.NewElement.Pushed += Navigation_PageChanged;

@@ -65,13 +65,13 @@ namespace Dallenor.Droid.CustomRenderers {
     private static InputTypes ConvertToInputType (Keyboard keyboardType, bool isPassword) {
       var type = KeyboardToInputType (keyboardType);
 
-      // ClassText is 1 and ClassPhone is 3, so this mask test is also true for phone, and a phone
-      // password gets the text password flag.
-      if (isPassword && (type & InputTypes.ClassText) == InputTypes.ClassText) {
-        type = type | InputTypes.TextVariationPassword;
+      // The class is compared whole, so phone (class 3) gets neither; the password variation
+      // replaces any other variation, such as Url or Email.
+      if (isPassword && (type & InputTypes.MaskClass) == InputTypes.ClassText) {
+        type = (type & ~InputTypes.MaskVariation) | InputTypes.TextVariationPassword;
       }
-      if (isPassword && (type & InputTypes.ClassNumber) == InputTypes.ClassNumber) {
-        type = type | InputTypes.NumberVariationPassword;
+      if (isPassword && (type & InputTypes.MaskClass) == InputTypes.ClassNumber) {
+        type = (type & ~InputTypes.MaskVariation) | InputTypes.NumberVariationPassword;
       }
       return type;
     }

@@ -44,6 +44,16 @@ namespace Dallenor.Droid.CustomRenderers
             Element.PropertyChanged += ElementOnPropertyChanged;
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            // The element can outlive this renderer, so its handler is removed here.
+            if (disposing && Element != null)
+            {
+                Element.PropertyChanged -= ElementOnPropertyChanged;
+            }
+            base.Dispose(disposing);
+        }
+
         void radButton_CheckedChange(object sender, Android.Widget.CompoundButton.CheckedChangeEventArgs e)
         {
             // A native tap writes back to the element, so bindings on Checked see user changes.

@@ -47,7 +47,9 @@ namespace Dallenor.Droid.CustomRenderers
         {
             // The view must be clickable for the selectable background to show pressed states.
             Control.Clickable = true;
-            Control.SetBackground(Forms.Context.ObtainStyledAttributes(new int[] { Android.Resource.Attribute.SelectableItemBackground }).GetDrawable(0));
+            var attributes = Forms.Context.ObtainStyledAttributes(new int[] { Android.Resource.Attribute.SelectableItemBackground });
+            Control.SetBackground(attributes.GetDrawable(0));
+            attributes.Recycle();
         }
     }
 }

@@ -66,14 +66,14 @@ namespace Dallenor.Azure
 					// A null previous id means no one was signed in, so nothing is cleared.
 					if (userId != null && userId != newId)
 					{
-						dataManager.ClearUserDatabase();
+						await dataManager.ClearUserDatabase();
 					}
 
 					await operation(true);
 				}
 				else
 				{
-					dataManager.LogOut();
+					await dataManager.LogOut();
 					// Avoids replacing the login page with a new copy of itself.
 					if (!(Application.Current.MainPage is LoginLanding))
 					{

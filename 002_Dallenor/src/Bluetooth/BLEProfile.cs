@@ -308,7 +308,7 @@ namespace Dallenor.Bluetooth
 			{
 				name = matches.Groups[1].Value;
 				// SensorSwitch have no need to be shorten
-				if (name == NEW_FIRMWARE_ORIGINAL_NAME)
+				if (string.Equals(name, NEW_FIRMWARE_ORIGINAL_NAME, StringComparison.OrdinalIgnoreCase))
 				{
 					return name;
 				}

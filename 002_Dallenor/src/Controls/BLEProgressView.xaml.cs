@@ -14,6 +14,12 @@ namespace Dallenor.Controls
         /// </summary>
         bool onScreen = false;
 
+        /// <summary>
+        /// Set while a rotation loop runs, so showing the view again during a turn keeps that loop
+        /// instead of starting a second one.
+        /// </summary>
+        bool animating = false;
+
 		public BLEProgressView()
 		{
 			InitializeComponent ();
@@ -41,12 +47,18 @@ namespace Dallenor.Controls
 
         private async void startAnimation()
         {
+            if (animating)
+            {
+                return;
+            }
+            animating = true;
             // Each pass awaits one full relative 360° turn over 1000 ms, so the loop re-checks
             // visibility and screen state about once per second.
             while (onScreen && IsVisible)
             {
                 await loadingView.RelRotateTo(360, 1000);
             }
+            animating = false;
         }
 
         protected override void OnPropertyChanged(string propertyName = null)

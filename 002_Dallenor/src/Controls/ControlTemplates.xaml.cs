@@ -416,6 +416,8 @@ namespace Dallenor.Controls
 	class BlinkingImage: Xamarin.Forms.Image
 	{
 		private bool animate = false;
+		// Counts started loops, so a loop stops once a newer one has started.
+		private int animations = 0;
 
 		/// <summary>
 		/// Only a false-to-true change of IsVisible starts the loop; hiding clears the flag, and
@@ -438,8 +440,9 @@ namespace Dallenor.Controls
 		private async void startAnimation() {
 			// Each pass fades to 0 then back to 1 over 250 ms apiece, so one blink takes about 500
 			// ms.
+			var animation = ++animations;
 			await Task.Run (async () => {
-				while (animate) {
+				while (animate && animation == animations) {
 					await this.FadeTo (0, 250);
 					await this.FadeTo (1, 250);
 				}

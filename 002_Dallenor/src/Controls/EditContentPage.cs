@@ -43,7 +43,7 @@ namespace Dallenor.Controls
         public void AddEditToolbarItem(int countUIElements)
         {
             //add only if not already added
-            if (!editToolbarItemAdded && countUIElements > 1)
+            if (!editToolbarItemAdded && countUIElements > 0)
             {
                 ToolbarItems.Add(editToolbarItem);
 

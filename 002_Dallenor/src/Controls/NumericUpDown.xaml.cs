@@ -8,7 +8,7 @@ namespace Dallenor.Controls
         /// Min and Max are not checked against each other; the clamping below assumes Min &lt;=
         /// Max.
         /// </summary>
-        public static readonly BindableProperty MinProperty = BindableProperty.Create(propertyName: @"Min", returnType: typeof(double), declaringType: typeof(NumericUpDown), defaultValue: double.MaxValue, defaultBindingMode: BindingMode.OneWay);
+        public static readonly BindableProperty MinProperty = BindableProperty.Create(propertyName: @"Min", returnType: typeof(double), declaringType: typeof(NumericUpDown), defaultValue: double.MinValue, defaultBindingMode: BindingMode.OneWay);
         public static readonly BindableProperty MaxProperty = BindableProperty.Create(propertyName: @"Max", returnType: typeof(double), declaringType: typeof(NumericUpDown), defaultValue: double.MaxValue, defaultBindingMode: BindingMode.OneWay);
         /// <summary>
         /// Every change of Number rewrites the entry text via OnValueChanged_Number.

@@ -23,7 +23,8 @@ namespace Dallenor.Controls
 		{
 			var view = obj as PickerItem ;
 
-			if (newValue != null)
+			// A null list after a list still clears the old entries.
+			if (newValue != null || oldValue != null)
 			{
 				var picker = view.picker;
 				var converter = view.Converter ;
@@ -55,6 +56,11 @@ namespace Dallenor.Controls
 					// With no match this falls back to the first entry; for an empty list it is 0
 					// although there is nothing to select.
 					picker.SelectedIndex = Math.Max (0, i) ;
+					// The shown entry is written back, so SelectedItem matches what the picker shows.
+					if (i < 0 && count > 0)
+					{
+						view.onSelectedItemChanged (picker.Items[0]) ;
+					}
 				}
 
 				picker.SelectedItemChangedEvent += view.onSelectedItemChanged ;

@@ -14,7 +14,7 @@ namespace Dallenor.Controls
 		/// </summary>
 		public static BindableProperty ItemProperty = BindableProperty.Create(propertyName: "Item",
 			returnType: typeof(UIReorderElement),
-			declaringType: typeof(SensorGrid),
+			declaringType: typeof(SensorStackLayout),
 			defaultValue: default(UIReorderElement),
 			defaultBindingMode: BindingMode.TwoWay,
 			propertyChanged: OnItemChanged);

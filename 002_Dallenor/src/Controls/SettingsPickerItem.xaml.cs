@@ -57,8 +57,8 @@ namespace Dallenor.Controls
         {
             {
                 var view = obj as SettingsPickerItem;
-                // A null list leaves the old entries and the handler in place.
-                if (newValue != null)
+                // A null list after a list still clears the old entries.
+                if (newValue != null || oldValue != null)
                 {
                     var p = view.picker;
                     var converter = view.Converter;
@@ -85,6 +85,10 @@ namespace Dallenor.Controls
                         // Falls back to the first entry when the old selection is absent or the
                         // list is empty-of-match; for an empty list this still sets index 0.
                         p.SelectedIndex = Math.Max(0, newSelected);
+                        // The shown entry is written back, so SelectedItem matches what the picker
+                        // shows.
+                        if (newSelected < 0 && i > 0)
+                            view.onSelectedItemChanged(p.Items[0]);
                     }
                     p.SelectedItemChangedEvent += view.onSelectedItemChanged;
                 }

@@ -31,6 +31,9 @@ namespace Dallenor.Controls
 		/// </summary>
 		private Regex r = new Regex("^[0-9]+$", RegexOptions.Singleline);
 
+		// Set while a new default clears the entries, so those clears are not undone.
+		private bool resetting = false;
+
 		public string PinDefault { 
 			get { return GetValue(PinDefaultProperty) as string; }   
 			set { SetValue(PinDefaultProperty, value); }
@@ -76,8 +79,10 @@ namespace Dallenor.Controls
 			} else {
 				switch (text) {
 					case "":
-						// Clearing an entry is undone by restoring the previous text.
-						entry.Text = args.OldTextValue;
+						// Clearing an entry is undone by restoring the previous text, except while
+						// a new default is written.
+						if (!resetting)
+							entry.Text = args.OldTextValue;
 						break;
 					default :
 						break;
@@ -99,7 +104,9 @@ namespace Dallenor.Controls
 			SettingsPinBaseItem self = obj as SettingsPinBaseItem;
 
 			String newPin = newValue as String;
+			self.resetting = true;
 			self.resetPinEntries ();
+			self.resetting = false;
 
 			if (newPin != null) {
 				for (Int32 counter = 0; counter < newPin.Length; ++counter) {

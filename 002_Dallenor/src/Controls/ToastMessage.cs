@@ -8,6 +8,9 @@ namespace Dallenor.Controls
 {
 	public partial class ToastMessage : ContentView
 	{
+		// Counts calls to Show, so only the latest one fades the view out and hides it.
+		private int shown = 0;
+
 		public ToastMessage ()
 		{
 			InitializeComponent ();
@@ -18,10 +21,12 @@ namespace Dallenor.Controls
 
 
 		/// <summary>
-		/// Async void, so callers cannot await it and overlapping calls share one view.
+		/// Async void, so callers cannot await it; overlapping calls share one view, and a later
+		/// call takes it over.
 		/// </summary>
 		public async void Show (int ms, string text)
 		{
+			var current = ++shown;
 			label.Text = text;
 
 			// fade in, wait then fade out and hide
@@ -30,8 +35,11 @@ namespace Dallenor.Controls
 			IsVisible = true;
 			await this.FadeTo (1, 250);
 			await Task.Delay (ms);
+			if (current != shown)
+				return;
 			await this.FadeTo (0, 250);
-			IsVisible = false;
+			if (current == shown)
+				IsVisible = false;
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -63,7 +64,9 @@ namespace Dallenor.Models
                 byte[] bytes = values[key];
                 if (bytes != null)
                 {
-                    int intValue = Utils.BytesUtils.ConverFromLittleEndian(Utils.BytesUtils.PrependZeros(bytes, 4));
+                    // Little-endian, so a shorter value is padded with zeros at the high end.
+                    Array.Resize(ref bytes, Math.Max(bytes.Length, 4));
+                    int intValue = Utils.BytesUtils.ConverFromLittleEndian(bytes);
                     return intValue;
                 }
             }

@@ -123,8 +123,7 @@ namespace Dallenor.Utils
 
 		/// <summary>
 		/// Returns the task when it completes successfully within timeoutMs, otherwise null. A
-		/// fault or cancellation cancels the continuation, so it also yields null, only after the
-		/// delay.
+		/// fault or cancellation cancels the continuation, which then yields null at once.
 		/// </summary>
 		public static async Task<Task> TaskWithTimeout(Task task, int timeoutMs)
 		{
@@ -132,7 +131,7 @@ namespace Dallenor.Utils
                 previous => { },
                 TaskContinuationOptions.NotOnCanceled | TaskContinuationOptions.NotOnFaulted);
 
-			if (await Task.WhenAny(timeoutTask, Task.Delay(timeoutMs)) == timeoutTask)
+			if (await Task.WhenAny(timeoutTask, Task.Delay(timeoutMs)) == timeoutTask && !timeoutTask.IsCanceled)
 				return task;
 
 			return null;

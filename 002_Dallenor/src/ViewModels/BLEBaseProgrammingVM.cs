@@ -20,7 +20,7 @@ namespace Dallenor.ViewModels
     {
         public event ErrorCallback<object> ErrorCallbackEvent;
         private bool sendingIdentifyCommand;
-        private bool popped;
+        protected bool popped;
 
         protected IBaseView View { get; private set; }
 

@@ -220,7 +220,11 @@ namespace Dallenor.ViewModels
             {
                 Logger.D("BLEDeviceNameEditVM connection error callback: " + e.ToString());
                 View.HideLoading();
-                View.OnError(new BLEException(e), true);
+                // Errors from connections closed with the popped page are not shown.
+                if (!popped)
+                {
+                    View.OnError(new BLEException(e), true);
+                }
             }
         }
     }

@@ -48,9 +48,9 @@ namespace Dallenor.ViewModels
                 NavigateTo(target);
             });
 
-            LogoutCommand = new Command((param) =>
+            LogoutCommand = new Command(async (param) =>
             {
-                DataManager.DefaultManager.LogOut();
+                await DataManager.DefaultManager.LogOut();
                 Application.Current.MainPage = NavigationFactory.CreateLoginLanding();
             });
 

@@ -57,6 +57,8 @@ namespace Dallenor.ViewModels
         private Sensor filterSensor = null;
         private List<Profile> profiles;
         private ProfileType? filterProfileType;
+        // Counts filter changes, so a regrouping finished after a newer one is dropped.
+        private int filterChanges;
 
         public ProfileListVM(IBaseView view, Sensor filterSensor, ProfileType? filterProfileType) : base(view, false)
         {
@@ -122,7 +124,10 @@ namespace Dallenor.ViewModels
             if (profiles != null && profiles.Count > 0)
             {
                 View.ShowLoading();
-                ListItems = await generateGroups();
+                var change = ++filterChanges;
+                var groups = await generateGroups();
+                if (change != filterChanges) return;
+                ListItems = groups;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("ListItems"));
                 View.HideLoading();
 

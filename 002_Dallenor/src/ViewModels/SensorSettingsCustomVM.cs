@@ -635,7 +635,7 @@ namespace Dallenor.ViewModels
         }
         public PhotoCellMode? PhotoCellMode
         {
-            get { return profile.PhotoCellMode; }
+            get { return profile?.PhotoCellMode; }
             set { profile.PhotoCellMode = value; onPhotoCellModePropertyChanged(); }
         }
         public double? PhotoCellCalibrationFc

@@ -123,7 +123,7 @@ namespace Dallenor.Views {
 
 		/// <summary>
 		/// This is async void, so callers cannot await it and exceptions are not returned to them.
-		/// Rapid tab switches can interleave across the delays.
+		/// Rapid tab switches can interleave across the delays; each page is still built once.
 		/// </summary>
 		public async void InflatePage(int page) {			
 			SetupToolbar();
@@ -134,6 +134,8 @@ namespace Dallenor.Views {
 					// The custom page never calls onAfterInflate, so a loading indicator shown
 					// here or in the constructor stays up until something else hides it.
 					await this.onBeforeInflate(false);
+					// A reselect during the delay may have built the page already.
+					if (this.customPage != null) return;
 
 					this.customPage = new SensorSettingsCustom(this.customViewModel);
 					// Each page stays in the stack once created. Visibility follows the view
@@ -154,6 +156,7 @@ namespace Dallenor.Views {
 					// Page: Profile presets
 					if (this.profilePresetsPage == null) {
 						await this.onBeforeInflate(true);
+						if (this.profilePresetsPage != null) return;
 
 						this.profilePresetsPage = new SensorSettingsProfilePresets(this.profilePresetsViewModel);
 						this.profilePresetsPage.SetBinding(IsVisibleProperty, new Binding(nameof(SensorSettingsVM.IsProfilePresetsPageOpened)) { Source = this.BindingContext });
@@ -165,6 +168,7 @@ namespace Dallenor.Views {
 					// Page: Factory Reset
 					if (this.factoryResetPage == null) {
 						await this.onBeforeInflate(false);
+						if (this.factoryResetPage != null) return;
 
 						this.factoryResetPage = new SensorSettingsFactoryReset(this, this.factoryResetViewModel);
 						this.factoryResetPage.SetBinding(IsVisibleProperty, new Binding(nameof(SensorSettingsVM.IsFactoryResetPageOpened)) { Source = this.BindingContext });

@@ -88,7 +88,7 @@ namespace Dallenor.Bluetooth.PluginBLE
 			var tcs = new TaskCompletionSource<object>();
 			// Lets a lost connection end the wait, since the plugin stop call may never finish
 			// after disconnect.
-			Action disconnectedEvent = () => tcs.SetResult(null);
+			Action disconnectedEvent = () => tcs.TrySetResult(null);
 			connection.DisconnectedEvent += disconnectedEvent;
 
 			// Unsubscribed before stopping, so no late notifications reach listeners.
@@ -97,8 +97,8 @@ namespace Dallenor.Bluetooth.PluginBLE
 				TaskUtils.TaskWithTimeout(characteristic.StopUpdatesAsync(), 15000),
 				tcs.Task);
 
-			// The source is cancelled only if the stop finished first, so SetResult and
-			// SetCanceled are never both called.
+			// The source is cancelled only if the stop finished first; a disconnect that comes
+			// after that finds it completed, which TrySetResult allows.
 			if (!tcs.Task.IsCompleted)
 			{
 				tcs.SetCanceled();
