@@ -20,7 +20,7 @@ namespace Dallenor
             
             // Check for new app version.
             dataManager.CheckAppVersion();
-            // The true argument is passed on every launch; its meaning lies in CheckSync.
+            // Forced on launch: pushes and pulls every table, not only those whose last sync failed.
             dataManager.CheckSync(true);            
 		}
 

@@ -408,7 +408,7 @@ namespace Dallenor
                     await profileSettingsTable.InsertAsync(setting);
                 }
 
-                BroadcastManager.Instance.SendMessage("profiles_changes");
+                BroadcastManager.Instance.SendMessage(BroadcastMessages.PROFILES_CHANGES);
             }
             catch
             {
@@ -450,7 +450,7 @@ namespace Dallenor
                     }
                 }
 
-                BroadcastManager.Instance.SendMessage("profiles_changes");
+                BroadcastManager.Instance.SendMessage(BroadcastMessages.PROFILES_CHANGES);
 
                 await SyncToAzureAsync();
             });
@@ -746,7 +746,7 @@ namespace Dallenor
                 SyncFromAzureAsync(AzureDataType.SENSORS_SETTINGS_ORDER, createAzureSensorSettingsOrderSyncRunner(), false, false);
                 SyncFromAzureAsync(AzureDataType.BLE_DEVICE_NAME, createAzureBLEDeviceNameSyncRunner(), false, false);
 
-                BroadcastManager.Instance.SendMessage("login_success");
+                BroadcastManager.Instance.SendMessage(BroadcastMessages.LOGIN_SUCCESS);
                 return new AuthResult(User);
             }
             catch (Exception e)
@@ -908,7 +908,7 @@ namespace Dallenor
                 {
                     details.SaveToSetting(Settings);
                     user.Details = details;
-                    BroadcastManager.Instance.SendMessage("user_details_updated");
+                    BroadcastManager.Instance.SendMessage(BroadcastMessages.USER_DETAILS_UPDATED);
                 }
             }
         }
@@ -1036,7 +1036,7 @@ namespace Dallenor
 
                 if (!silentSync)
                 {
-                    BroadcastManager.Instance.SendMessage("profiles_changes");
+                    BroadcastManager.Instance.SendMessage(BroadcastMessages.PROFILES_CHANGES);
                 }
             });
         }
@@ -1050,7 +1050,7 @@ namespace Dallenor
                             sensorOrderTable.CreateQuery());
 
                 await LoadSensorOrders(true);
-                BroadcastManager.Instance.SendMessage("sensors_data_changed");
+                BroadcastManager.Instance.SendMessage(BroadcastMessages.SENSORS_DATA_CHANGED);
             });
         }
 
@@ -1063,7 +1063,7 @@ namespace Dallenor
                             sensorSettingsOrderTable.CreateQuery());
 
                 SensorSettingsData.Instance.ClearOrder();
-                BroadcastManager.Instance.SendMessage("sensors_settings_order_changes");
+                BroadcastManager.Instance.SendMessage(BroadcastMessages.SENSORS_SETTINGS_ORDER_CHANGES);
             });
         }
 

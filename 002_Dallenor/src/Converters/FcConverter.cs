@@ -20,8 +20,8 @@ namespace Dallenor.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var str = (string)value;
-            return str == Localization.SetPointSetNowValue ? ProtocolValues.DARKNES_DAYLIGHT_SET_POINT_SET_NOW : double.Parse(str, culture);
+            var text = (string)value;
+            return text == Localization.SetPointSetNowValue ? ProtocolValues.DARKNES_DAYLIGHT_SET_POINT_SET_NOW : double.Parse(text, culture);
         }
 
         /// <summary>

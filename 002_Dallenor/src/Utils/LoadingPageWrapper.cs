@@ -15,7 +15,7 @@ namespace Dallenor.Utils
 
 		public delegate void PageInitialize(Page page);
 
-		public LoadingPageWrapper(Func<Xamarin.Forms.Page> targetPageGetter, bool stack, PageInitialize pageInitialize)
+		public LoadingPageWrapper(Func<Page> targetPageGetter, bool stack, PageInitialize pageInitialize)
 		{
 			loadHelper = new LoadHelper(this, targetPageGetter, stack, pageInitialize);
 
@@ -40,10 +40,10 @@ namespace Dallenor.Utils
 		class LoadHelper : DelayLoadingHelper
 		{
 			ContentPage loadingPage;
-			Func<Xamarin.Forms.Page> targetPageGetter;
+			Func<Page> targetPageGetter;
 			bool stack;
 
-			public LoadHelper(ContentPage loadingPage, Func<Xamarin.Forms.Page> targetPageGetter, bool stack, PageInitialize pageInitalize)
+			public LoadHelper(ContentPage loadingPage, Func<Page> targetPageGetter, bool stack, PageInitialize pageInitalize)
 			{
 				this.loadingPage = loadingPage;
 				this.targetPageGetter = targetPageGetter;

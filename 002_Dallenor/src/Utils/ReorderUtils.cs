@@ -31,7 +31,7 @@ namespace Dallenor.Utils
 			UIReorderElement prev = null;
 			foreach (T element in list)
 			{
-				UIReorderElement el = element as UIReorderElement;
+				UIReorderElement el = element;
 				el.UIIsLastItem = false;
 
 				if (first)
@@ -126,11 +126,11 @@ namespace Dallenor.Utils
 			if (visible)
 			{
 				el.UIIsVisible = true;
-				list.Insert(0, (T)el);
+				list.Insert(0, el);
 			}
 			else {
 				el.UIIsVisible = false;
-				list.Add((T)el);
+				list.Add(el);
 			}
 
 			for (int i = 0; i < list.Count; ++i)

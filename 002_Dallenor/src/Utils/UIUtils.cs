@@ -24,8 +24,8 @@ namespace Dallenor.Utils
 			double y = view.Y;
 			for (Element el = view.Parent; el != null && (el is VisualElement); el = el.Parent)
 			{
-				VisualElement el2 = (VisualElement)el;
-				y += el2.Y;
+				VisualElement visualParent = (VisualElement)el;
+				y += visualParent.Y;
 			}
 
 			return (int)y;
@@ -77,9 +77,9 @@ namespace Dallenor.Utils
 			else if (view is Layout<T>)
 			{
 
-				foreach (var x in ((Layout<T>)view).Children)
+				foreach (var child in ((Layout<T>)view).Children)
 				{
-					SetIsEnabled<T>(x, enabled, overrideAll, processDisabledLayout);
+					SetIsEnabled<T>(child, enabled, overrideAll, processDisabledLayout);
 				}
 			}
 			else if (view is ContentView)

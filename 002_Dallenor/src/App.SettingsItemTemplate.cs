@@ -58,17 +58,17 @@ namespace Dallenor
                 controlContainer.SetValue(View.VerticalOptionsProperty, new LayoutOptionsConverter().ConvertFromInvariantString("Fill"));
                 grid.Children.Add(controlContainer);
 
-                Switch seperatorSwitch = new Switch();
-                seperatorSwitch.SetValue(Grid.ColumnProperty, 2);
-                seperatorSwitch.SetValue(View.HorizontalOptionsProperty, new LayoutOptionsConverter().ConvertFromInvariantString("End"));
+                Switch inputSwitch = new Switch();
+                inputSwitch.SetValue(Grid.ColumnProperty, 2);
+                inputSwitch.SetValue(View.HorizontalOptionsProperty, new LayoutOptionsConverter().ConvertFromInvariantString("End"));
                 // TwoWay makes toggling the switch write back to IsInputEnabled, which then swaps
                 // the hint and the input control.
-                seperatorSwitch.SetBinding(Switch.IsToggledProperty, new TemplateBinding("IsInputEnabled", BindingMode.TwoWay));
-                seperatorSwitch.SetValue(View.VerticalOptionsProperty, new LayoutOptionsConverter().ConvertFromInvariantString("Center"));
+                inputSwitch.SetBinding(Switch.IsToggledProperty, new TemplateBinding("IsInputEnabled", BindingMode.TwoWay));
+                inputSwitch.SetValue(View.VerticalOptionsProperty, new LayoutOptionsConverter().ConvertFromInvariantString("Center"));
                 // The 10-unit left margin keeps the switch apart from the star-sized middle
                 // column.
-                seperatorSwitch.SetValue(View.MarginProperty, new ThicknessTypeConverter().ConvertFromInvariantString("10,0,0,0"));
-                grid.Children.Add(seperatorSwitch);
+                inputSwitch.SetValue(View.MarginProperty, new ThicknessTypeConverter().ConvertFromInvariantString("10,0,0,0"));
+                grid.Children.Add(inputSwitch);
 
                 return grid;
             });
