@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using Dallenor.Bluetooth;
 
 namespace Dallenor.Models
 {
@@ -16,14 +17,14 @@ namespace Dallenor.Models
         {
             return new List<string>
             {
-                "7104a7df-7686-466d-a0d1-127a092f410c", // AcqLifetimeUsageSensor
-                "7104f759-7686-466d-a0d1-127a092f410c", // AcqThermalTempFixtureSensor
-                "710481f2-7686-466d-a0d1-127a092f410c", // AcqThermalFoldbackEngaged
-                "7104146b-7686-466d-a0d1-127a092f410c", // AcqRenMcuVersion
-                "7104b675-7686-466d-a0d1-127a092f410c", // AcqBleSysInfoBleProfchipmodelnumber
-                "71044b53-7686-466d-a0d1-127a092f410c", // AcqRenMcuCurrentVersion
-                "7104f6ed-7686-466d-a0d1-127a092f410c", // AcqBleSysInfoHwchipmodelnumber
-                "71049994-7686-466d-a0d1-127a092f410c" // AcqRenMcuPartNum
+                BLEProfile.CHARACTERISTIC_LIFETIME_USAGE_TOTAL_UUID, // AcqLifetimeUsageSensor
+                BLEProfile.CHARACTERISTIC_FIXTURE_TEMPERATURE_UUID, // AcqThermalTempFixtureSensor
+                BLEProfile.CHARACTERISTIC_THERMAL_FOLDBACK_ENGAGED_UUID, // AcqThermalFoldbackEngaged
+                BLEProfile.CHARACTERISTIC_SMART_HUB_SERVICE_FIRMWARE_VERSION, // AcqRenMcuVersion
+                BLEProfile.CHARACTERISTIC_SMART_HUB_SERVICE_BLE_SOC_FIRMWARE_VERSION, // AcqBleSysInfoBleProfchipmodelnumber
+                BLEProfile.CHARACTERISTIC_SMART_HUB_SERVICE_SENSOR_FIRMWARE_VERSION, // AcqRenMcuCurrentVersion
+                BLEProfile.CHARACTERISTIC_SMART_HUB_SERVICE_HARDWARE_PART_NUMBER, // AcqBleSysInfoHwchipmodelnumber
+                BLEProfile.CHARACTERISTIC_SMART_HUB_SERVICE_SENSOR_HW_PART_NUMBER // AcqRenMcuPartNum
             };
         }
 
@@ -32,14 +33,14 @@ namespace Dallenor.Models
             // A null map leaves every property null, the same as a device that reported nothing.
             if (values != null)
             {
-                LifetimeUsage = readIntBytes(values, "7104a7df-7686-466d-a0d1-127a092f410c"); // AcqLifetimeUsageSensor
-                CurrentFixtureTemperature = readByte(values, "7104f759-7686-466d-a0d1-127a092f410c"); // AcqThermalTempFixtureSensor
-                TermalFoldbackEngaged = readByte(values, "710481f2-7686-466d-a0d1-127a092f410c"); // AcqThermalFoldbackEngaged
-                FirmwareRenesasMcu = readVersion4Bytes(values, "7104146b-7686-466d-a0d1-127a092f410c"); // AcqRenMcuVersion -- hardware
-                FirmwareBleModule = readAsciiBytes(values, "7104b675-7686-466d-a0d1-127a092f410c"); // AcqBleSysInfoBleProfchipserial
-                FirmwareSensor = readVersion4Bytes(values, "71044b53-7686-466d-a0d1-127a092f410c"); // AcqRenMcuCurrentVersion
-                HardwarePartSmartHub = readAsciiBytes(values, "7104f6ed-7686-466d-a0d1-127a092f410c"); // AcqBleSysInfoHwchipmodelnumber
-                HardwarePartSensor = readAsciiBytes(values, "71049994-7686-466d-a0d1-127a092f410c"); // AcqRenMcuPartNum
+                LifetimeUsage = readIntBytes(values, BLEProfile.CHARACTERISTIC_LIFETIME_USAGE_TOTAL_UUID); // AcqLifetimeUsageSensor
+                CurrentFixtureTemperature = readByte(values, BLEProfile.CHARACTERISTIC_FIXTURE_TEMPERATURE_UUID); // AcqThermalTempFixtureSensor
+                TermalFoldbackEngaged = readByte(values, BLEProfile.CHARACTERISTIC_THERMAL_FOLDBACK_ENGAGED_UUID); // AcqThermalFoldbackEngaged
+                FirmwareRenesasMcu = readVersion4Bytes(values, BLEProfile.CHARACTERISTIC_SMART_HUB_SERVICE_FIRMWARE_VERSION); // AcqRenMcuVersion -- hardware
+                FirmwareBleModule = readAsciiBytes(values, BLEProfile.CHARACTERISTIC_SMART_HUB_SERVICE_BLE_SOC_FIRMWARE_VERSION); // AcqBleSysInfoBleProfchipserial
+                FirmwareSensor = readVersion4Bytes(values, BLEProfile.CHARACTERISTIC_SMART_HUB_SERVICE_SENSOR_FIRMWARE_VERSION); // AcqRenMcuCurrentVersion
+                HardwarePartSmartHub = readAsciiBytes(values, BLEProfile.CHARACTERISTIC_SMART_HUB_SERVICE_HARDWARE_PART_NUMBER); // AcqBleSysInfoHwchipmodelnumber
+                HardwarePartSensor = readAsciiBytes(values, BLEProfile.CHARACTERISTIC_SMART_HUB_SERVICE_SENSOR_HW_PART_NUMBER); // AcqRenMcuPartNum
             }
         }
 
@@ -66,8 +67,7 @@ namespace Dallenor.Models
                 {
                     // Little-endian, so a shorter value is padded with zeros at the high end.
                     Array.Resize(ref bytes, Math.Max(bytes.Length, 4));
-                    int intValue = Utils.BytesUtils.ConverFromLittleEndian(bytes);
-                    return intValue;
+                    return Utils.BytesUtils.ConverFromLittleEndian(bytes);
                 }
             }
             return null;
@@ -85,8 +85,7 @@ namespace Dallenor.Models
                 {
                     if (bytes.Length == 1)
                     {
-                        int byteValue = bytes[0];
-                        return byteValue;
+                        return bytes[0];
                     }
                 }
             }
@@ -105,8 +104,7 @@ namespace Dallenor.Models
                 {
                     if (bytes.Length > 0)
                     {
-                        string utf8String = Encoding.GetEncoding("ASCII").GetString(bytes, 0, bytes.Length);
-                        return utf8String;
+                        return Encoding.GetEncoding("ASCII").GetString(bytes, 0, bytes.Length);
                     }
                 }
             }

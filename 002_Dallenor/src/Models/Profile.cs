@@ -238,7 +238,7 @@ namespace Dallenor.Models
                 }
                 // Stored as the enum's numeric value, e.g. "2"; Enum.Parse accepts that form as
                 // well as names. A value outside the defined members parses without error.
-                return (PhotoCellMode)System.Enum.Parse(typeof(PhotoCellMode), value);
+                return (PhotoCellMode)Enum.Parse(typeof(PhotoCellMode), value);
             }
             set { setSetting(KEY_PHOTOCELL_MODE_VALUE, value == null ? null : Convert.ToString((int)value.Value)); }
         }
@@ -256,7 +256,7 @@ namespace Dallenor.Models
                     // Missing value means Manual; this property never returns null.
                     return CalibrationMode.Manual;
                 }
-                return (CalibrationMode)System.Enum.Parse(typeof(CalibrationMode), value);
+                return (CalibrationMode)Enum.Parse(typeof(CalibrationMode), value);
             }
             // Unlike the other setters this one always writes, so the key is never removed.
             set { setSetting(KEY_PHOTOCELL_MODE, Convert.ToString((int)value)); }

@@ -15,7 +15,7 @@ namespace Dallenor.Models
         public string Description { get; }
         public string Image { get; }
         public bool IsBLE { get; }
-        public bool IsVPL { get; }
+        public bool IsVLP { get; }
         public bool IsPhotoCellOnly { get; }
 
         public List<TimeDelay> AvailableOccupancyTimeDelays { get; }
@@ -127,7 +127,7 @@ namespace Dallenor.Models
         /// Internal so sensors are created through SensorBuilder. The lists are stored by
         /// reference, not copied.
         /// </summary>
-        internal Sensor(int id, int uiOrder, string name, string desc, string image, bool isBle, bool isVPL, bool isPhotoCellOnly, bool supportsAutomaticSetpointCalibration, bool supportsTestMode, bool gdh,
+        internal Sensor(int id, int uiOrder, string name, string desc, string image, bool isBle, bool isVLP, bool isPhotoCellOnly, bool supportsAutomaticSetpointCalibration, bool supportsTestMode, bool gdh,
             List<TimeDelay> availableOcTimeDelays, TimeDelay defaultOcTimeDelay,
             List<PhotoCellMode> avPhotoCellModes, PhotoCellMode? defPhotoCellMode,
             bool dimmingRangeSupport, double defaultLowTrim, double defaultHighTrim,
@@ -143,7 +143,7 @@ namespace Dallenor.Models
             this.Description = desc;
             this.Image = image;
             this.IsBLE = isBle;
-            this.IsVPL = isVPL;
+            this.IsVLP = isVLP;
             this.IsPhotoCellOnly = isPhotoCellOnly;
             this.SupportsAutomaticSetpointCalibration = supportsAutomaticSetpointCalibration;
             this.SupportsTestMode = supportsTestMode;

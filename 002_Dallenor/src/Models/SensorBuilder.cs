@@ -15,7 +15,7 @@ namespace Dallenor.Models
         private string image;
 
         private bool isBle;
-        private bool isVpl;
+        private bool isVlp;
         private bool isPhotoCellOnly;
         private bool supportsAutomaticSetpointCalibration;
         private bool supportsTestMode;
@@ -46,7 +46,7 @@ namespace Dallenor.Models
         private double minDimmingRangeLow;
         private double minDimmingRangeHigh;
         private List<TimeDelay> avDimToOfDelays;
-        private TimeDelay defDefaultDimToOfDelay;
+        private TimeDelay defDimToOfDelay;
 
         private OnMode defOnMode;
         private List<OnMode> avOnModes;
@@ -81,9 +81,9 @@ namespace Dallenor.Models
             return this;
         }
 
-        public SensorBuilder SetVPL(bool isVpl)
+        public SensorBuilder SetVLP(bool isVlp)
         {
-            this.isVpl = isVpl;
+            this.isVlp = isVlp;
             return this;
         }
 
@@ -187,9 +187,9 @@ namespace Dallenor.Models
             return this;
         }
 
-        public SensorBuilder SetDefaultDimToOfDelay(TimeDelay defDefaultDimToOfDelay)
+        public SensorBuilder SetDefaultDimToOfDelay(TimeDelay defDimToOfDelay)
         {
-            this.defDefaultDimToOfDelay = defDefaultDimToOfDelay;
+            this.defDimToOfDelay = defDimToOfDelay;
             return this;
         }
 
@@ -223,7 +223,7 @@ namespace Dallenor.Models
         /// </summary>
         public Sensor Build()
         {
-            return new Sensor(id, uiOrder, name, description, image, isBle, isVpl, isPhotoCellOnly, supportsAutomaticSetpointCalibration, supportsTestMode, gdh, avOcTimeDelays, defOcTimeDelay, avPhotoCellModes, defPhotoCellMode, dimmingRangeSupport, defDimmingRangeLow, defDimmingRangeHigh, minDimmingRangeLow, minDimmingRangeHigh, avDimToOfDelays, defDefaultDimToOfDelay, avOnModes, defOnMode, avPhotoCellSetPoints1, defPhotoCellSetPoint1, avPhotoCellSetPoints2, defPhotoCellSetPoint2);
+            return new Sensor(id, uiOrder, name, description, image, isBle, isVlp, isPhotoCellOnly, supportsAutomaticSetpointCalibration, supportsTestMode, gdh, avOcTimeDelays, defOcTimeDelay, avPhotoCellModes, defPhotoCellMode, dimmingRangeSupport, defDimmingRangeLow, defDimmingRangeHigh, minDimmingRangeLow, minDimmingRangeHigh, avDimToOfDelays, defDimToOfDelay, avOnModes, defOnMode, avPhotoCellSetPoints1, defPhotoCellSetPoint1, avPhotoCellSetPoints2, defPhotoCellSetPoint2);
         }
     }
 }

@@ -72,7 +72,7 @@ namespace Dallenor.Models
         }
 
         /// <summary>
-        /// Thirteen steps of 150000 ms (2.5 min) after a first 30000 ms entry; protocol values run
+        /// Twelve steps of 150000 ms (2.5 min) after a first 30000 ms entry; protocol values run
         /// 0 to 12 in list order. Models take OccupancyTimeDelays[4], 600000 ms, as default.
         /// </summary>
         private void initTimeValues()
@@ -100,7 +100,7 @@ namespace Dallenor.Models
         private void initDimToOfDelays()
         {
             DimToOfDelays = new List<TimeDelay>();
-            DimToOfDelays.Add(new TimeDelay(10, 0, Dallenor.Strings.Localization.DimToOfDelayNever));
+            DimToOfDelays.Add(new TimeDelay(10, 0, Localization.DimToOfDelayNever));
             DimToOfDelays.Add(new TimeDelay(1, 1, 0));
             DimToOfDelays.Add(new TimeDelay(11, 2, 30000));
             DimToOfDelays.Add(new TimeDelay(2, 3, 150000));
@@ -146,7 +146,7 @@ namespace Dallenor.Models
                 if (value != _showAllSensors) {
                     _showAllSensors = value;
                     this.initSensors();
-                    BroadcastManager.Instance.SendMessage("sensors_data_changed");
+                    BroadcastManager.Instance.SendMessage(BroadcastMessages.SENSORS_DATA_CHANGED);
                 }
             }
         }
@@ -165,7 +165,7 @@ namespace Dallenor.Models
                         .SetDescription("HALEON / LSX Series")
                         .SetImage("sensor_haleon.png")
                         .SetBLE(true)
-                        .SetVPL(true)
+                        .SetVLP(true)
                         .SetPhotoCellOnly(false)
                         .SetSupportsAutomaticSetpointCalibration(true)
                         .SetSupportsTestMode(true)
@@ -193,7 +193,7 @@ namespace Dallenor.Models
                         .SetDescription("SBG Series")
                         .SetImage("sensor_sbg.png")
                         .SetBLE(true)
-                        .SetVPL(true)
+                        .SetVLP(true)
                         .SetPhotoCellOnly(false)
                         .SetSupportsAutomaticSetpointCalibration(true)
                         .SetSupportsTestMode(true)
@@ -221,7 +221,7 @@ namespace Dallenor.Models
                         .SetDescription("SBO Series")
                         .SetImage("sensor_sbo.png")
                         .SetBLE(true)
-                        .SetVPL(true)
+                        .SetVLP(true)
                         .SetPhotoCellOnly(false)
                         .SetSupportsAutomaticSetpointCalibration(true)
                         .SetSupportsTestMode(true)
@@ -253,7 +253,7 @@ namespace Dallenor.Models
                         .SetImage("sensor_wsx.png")
                         .SetDescription("WSX PDT Series")
                         .SetBLE(false)
-                        .SetVPL(true)
+                        .SetVLP(true)
                         .SetPhotoCellOnly(false)
                         .SetSupportsAutomaticSetpointCalibration(true)
                         .SetSupportsTestMode(false)
@@ -282,7 +282,7 @@ namespace Dallenor.Models
                         .SetDescription("WSX PDT D Series")
                         .SetGDH(true)
                         .SetBLE(false)
-                        .SetVPL(true)
+                        .SetVLP(true)
                         .SetPhotoCellOnly(false)
                         .SetSupportsAutomaticSetpointCalibration(false)
                         .SetSupportsTestMode(true)
@@ -311,7 +311,7 @@ namespace Dallenor.Models
                         .SetDescription("LSXR Series")
                         .SetImage("sensor_lsxr.png")
                         .SetBLE(false)
-                        .SetVPL(true)
+                        .SetVLP(true)
                         .SetPhotoCellOnly(false)
                         .SetSupportsAutomaticSetpointCalibration(true)
                         .SetSupportsTestMode(true)
@@ -346,7 +346,7 @@ namespace Dallenor.Models
                         .SetDescription("CM PDT, CMR PDT Series")
                         .SetImage("sensor_cm.png")
                         .SetBLE(false)
-                        .SetVPL(true)
+                        .SetVLP(true)
                         .SetPhotoCellOnly(true)
                         .SetSupportsAutomaticSetpointCalibration(true)
                         .SetSupportsTestMode(true)
@@ -375,7 +375,7 @@ namespace Dallenor.Models
                         .SetDescription("VERTEX Series")
                         .SetImage("sensor_vertex.png")
                         .SetBLE(false)
-                        .SetVPL(true)
+                        .SetVLP(true)
                         .SetPhotoCellOnly(false)
                         .SetSupportsAutomaticSetpointCalibration(true)
                         .SetSupportsTestMode(true)
@@ -422,7 +422,7 @@ namespace Dallenor.Models
                                 .SetDescription("MSD, nES Series")
                                 .SetImage("sensor_msd_nes.png")
                                 .SetBLE(false)
-                                .SetVPL(true)
+                                .SetVLP(true)
                                 .SetPhotoCellOnly(true)
                                 .SetSupportsAutomaticSetpointCalibration(true)
                                 .SetSupportsTestMode(false)
@@ -438,7 +438,7 @@ namespace Dallenor.Models
                                 .SetDescription("CMB, CMRB Series")
                                 .SetImage("sensor_cmb.png")
                                 .SetBLE(false)
-                                .SetVPL(true)
+                                .SetVLP(true)
                                 .SetPhotoCellOnly(true)
                                 .SetSupportsAutomaticSetpointCalibration(true)
 
@@ -542,11 +542,11 @@ namespace Dallenor.Models
         /// </summary>
         public TestMode GetTestModeFromString(string str)
         {
-            foreach (var onmode in TestModes)
+            foreach (var testMode in TestModes)
             {
-                if (onmode.LocalizedName == str)
+                if (testMode.LocalizedName == str)
                 {
-                    return onmode;
+                    return testMode;
                 }
             }
             return null;

@@ -169,9 +169,9 @@ namespace Dallenor.Models
             return getValue<bool>("DatabaseIsPulled_" + (int)type, false);
         }
 
-        public void SetDatabasePulled(AzureDataType type, bool purged)
+        public void SetDatabasePulled(AzureDataType type, bool pulled)
         {
-            setValue<bool>("DatabaseIsPulled_" + (int)type, purged);
+            setValue<bool>("DatabaseIsPulled_" + (int)type, pulled);
         }
 
         public String LastVlpPinCode

@@ -33,10 +33,10 @@ namespace Dallenor.Models
 
         public int Id { get; }
 
-        private TestMode(int id, string localizatonKey)
+        private TestMode(int id, string localizationKey)
         {
             Id = id;
-            LocalizationKey = localizatonKey;
+            LocalizationKey = localizationKey;
         }
     }
 

@@ -20,15 +20,15 @@ namespace Dallenor.Models
         public String DisplayName { 
             get
             {
-                var userDetails = this.Details?.DisplayName;
-                if (string.IsNullOrEmpty(userDetails))
+                var detailsName = this.Details?.DisplayName;
+                if (string.IsNullOrEmpty(detailsName))
                 {
                     // fallback to auth name
                     return displayName;
                 }
                 else
                 {
-                    return userDetails;
+                    return detailsName;
                 }
             }
         }
@@ -58,7 +58,7 @@ namespace Dallenor.Models
             tokenExpireOn = tokenExpireTime;
         }
 
-        public User(Microsoft.Identity.Client.AuthenticationResult result)
+        public User(AuthenticationResult result)
         {
             var user = result.User;
             displayName = user.Name;
@@ -84,13 +84,13 @@ namespace Dallenor.Models
                 var actions = det.Actions;
                 if (actions != null)
                 {
-                    foreach (var a in actions)
+                    foreach (var action in actions)
                     {
-                        if (a.Action == "diagnostics" && a.Access == "view")
+                        if (action.Action == "diagnostics" && action.Access == "view")
                         {
                             diagnostics = true;
                         }
-                        else if (a.Action == "demo" && a.Access == "view")
+                        else if (action.Action == "demo" && action.Access == "view")
                         {
                             demo = true;
                         }
@@ -108,8 +108,6 @@ namespace Dallenor.Models
         {
             get
             {
-                if (!tokenExpireOn.HasValue)  return false;
-
                 if (tokenExpireOn.HasValue)
                 {
                     var now = DateTime.UtcNow;

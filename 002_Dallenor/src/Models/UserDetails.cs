@@ -44,7 +44,7 @@ namespace Dallenor.Models
         {
             get
             {
-                if (lastUpdate == null || !lastUpdate.HasValue)
+                if (!lastUpdate.HasValue)
                 {
                     return true;
                 }
@@ -64,8 +64,7 @@ namespace Dallenor.Models
 
         public void SaveToSetting(Settings settings)
         {
-			UserDetails userDetails = this;
-            settings.UserDetails = userDetails;
+            settings.UserDetails = this;
         }
 
         public static UserDetails CreateUserFromSettings(Settings settings)
@@ -74,16 +73,11 @@ namespace Dallenor.Models
             if (userDetails != null)
             {
                 // A user loaded from settings always reports Expired, so callers will refresh it.
-                userDetails.lastUpdate = default;
+                userDetails.lastUpdate = null;
                 return userDetails;
             }
 
-			var obj = userDetails;
-			if (obj == null)
-			{
-				return null;
-			}
-            return obj;
+            return null;
         }
 
         public static void RemoveUserFromSettings(Settings settings)

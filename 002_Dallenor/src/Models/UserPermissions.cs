@@ -15,7 +15,7 @@ namespace Dallenor.Models
                 if (_BLEDiagnostics != value)
                 {
                     _BLEDiagnostics = value;
-                    BroadcastManager.Instance.SendMessage("user_admin_changed");
+                    BroadcastManager.Instance.SendMessage(BroadcastMessages.USER_PERMISSION_CHANGE_BLE_DIAGNOSTICS);
                 }
             }
         }
