@@ -108,9 +108,9 @@ namespace Dallenor.ViewModels
 
             // True on every platform except Android, which makes the || skip the location
             // permission request there.
-            bool locationServicesIsEnabled = Device.OS != TargetPlatform.Android;
+            bool skipLocationPermission = Device.OS != TargetPlatform.Android;
             // разрешение на геолокацию запрашиваем только на Android
-            if (locationServicesIsEnabled || await UIUtils.RequestPermission(Permission.Location))
+            if (skipLocationPermission || await UIUtils.RequestPermission(Permission.Location))
             {
                 return true;
             }

@@ -108,7 +108,7 @@ namespace Dallenor.ViewModels
         /// <summary>
         /// Кнопка очистки введенного текста
         /// </summary>
-        public ICommand ClearEntryCommand => new Xamarin.Forms.Command(() =>
+        public ICommand ClearEntryCommand => new Command(() =>
         {
             SensorName = null;
         });

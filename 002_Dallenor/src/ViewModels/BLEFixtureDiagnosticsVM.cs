@@ -184,7 +184,7 @@ namespace Dallenor.ViewModels {
             if (value == null) {
                 return Localization.BLEDiagnosticsEmptyValue;
             }
-            return value.ToString();
+            return value;
         }
 
         private bool IsSending {

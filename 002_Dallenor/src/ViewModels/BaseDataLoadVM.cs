@@ -14,10 +14,6 @@ namespace Dallenor.ViewModels
     /// </summary>
     public abstract class BaseDataLoadVM<T>
     {
-        /// <summary>
-        /// Generic base for screens that load data of type T and show progress, empty and error
-        /// states through the view.
-        /// </summary>
         protected IBaseView View { get; private set; }
         /// <summary>
         /// Stays true until the first load starts, so a refresh of dirty data before any load is

@@ -126,9 +126,9 @@ namespace Dallenor.ViewModels
 
             view.SetLoginLoading(true);
 
-            var ret = await auth.Invoke();
+            var result = await auth.Invoke();
 
-            if (ret.Success)
+            if (result.Success)
             {
                 pendingAction = () =>
                 {
@@ -136,9 +136,9 @@ namespace Dallenor.ViewModels
                 };
                 checkPendingAction();
             }
-            else if (!ret.IsCancelled)
+            else if (!result.IsCancelled)
             {
-                view.OnError(ret.Exception, true);
+                view.OnError(result.Exception, true);
             }
 
             // Reached on every path after the attempt, including success, so the indicator is off

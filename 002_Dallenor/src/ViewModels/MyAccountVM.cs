@@ -21,8 +21,8 @@ namespace Dallenor.ViewModels
             ChangePassword = new Command(async () =>
             {
                 View.ShowLoading();
-                var task = await DataManager.DefaultManager.ChangePasswordAsync(true);
-                if (task.Success)
+                var result = await DataManager.DefaultManager.ChangePasswordAsync(true);
+                if (result.Success)
                 {
                     // Reloads the details after a successful change; on failure only the spinner
                     // is hidden because no reload will hide it.
@@ -37,8 +37,8 @@ namespace Dallenor.ViewModels
             EditProfile = new Command(async () =>
             {
                 View.ShowLoading();
-                var task = await DataManager.DefaultManager.EditProfileAsync();
-                if (task.Success)
+                var result = await DataManager.DefaultManager.EditProfileAsync();
+                if (result.Success)
                 {
                     LoadDataAsync();
                 }
@@ -103,7 +103,7 @@ namespace Dallenor.ViewModels
 
         public void OnBroadcastReceived(string message)
         {
-            if (message == "login_success")
+            if (message == BroadcastMessages.LOGIN_SUCCESS)
             {
                 // An empty property name tells bindings that every property changed.
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));

@@ -122,7 +122,7 @@ namespace Dallenor.ViewModels
 
         public void OnBroadcastReceived(string message)
         {
-            if (message == "login_success" || message == "user_details_updated")
+            if (message == BroadcastMessages.LOGIN_SUCCESS || message == BroadcastMessages.USER_DETAILS_UPDATED)
             {
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("UserFullname"));
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("UserInitials"));

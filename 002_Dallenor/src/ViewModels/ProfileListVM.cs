@@ -195,17 +195,17 @@ namespace Dallenor.ViewModels
                     string name = item.Sensor.Description;
                     // Set to false when an existing group with the same sensor description takes
                     // the profile.
-                    bool found = true;
+                    bool isNewGroup = true;
                     foreach (ProfileListGroup group in groups)
                     {
                         if (group.Name == name)
                         {
                             group.Add(item);
-                            found = false;
+                            isNewGroup = false;
                             break;
                         }
                     }
-                    if (found)
+                    if (isNewGroup)
                     {
                         // Groups are keyed by sensor description and ordered by that sensor's
                         // UIOrder.
@@ -240,7 +240,7 @@ namespace Dallenor.ViewModels
 
         public void OnBroadcastReceived(string message)
         {
-            if (message == "profiles_changes")
+            if (message == BroadcastMessages.PROFILES_CHANGES)
             {
                 // Only marks the data stale; reloading is left to the base class.
                 IsDataDirty = true;

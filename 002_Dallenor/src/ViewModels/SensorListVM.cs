@@ -332,12 +332,12 @@ namespace Dallenor.ViewModels
         /// </summary>
         public void OnBroadcastReceived(string message)
         {
-            if (message == "sensors_data_changed") {
+            if (message == BroadcastMessages.SENSORS_DATA_CHANGED) {
                 // Only marks the data dirty; the list reloads on the next load cycle rather than
                 // immediately.
                 IsDataDirty = true;
             }
-            else if (message == "user_admin_changed")
+            else if (message == BroadcastMessages.USER_PERMISSION_CHANGE_BLE_DIAGNOSTICS)
             {
                 // A user admin change may switch diagnostics mode, which changes only the label
                 // texts.

@@ -1071,7 +1071,7 @@ namespace Dallenor.ViewModels
         /// </summary>
         public void OnBroadcastReceived(string message)
         {
-            if (message == "sensors_settings_order_changes")
+            if (message == BroadcastMessages.SENSORS_SETTINGS_ORDER_CHANGES)
             {
                 IsDataDirty = true;
             }
