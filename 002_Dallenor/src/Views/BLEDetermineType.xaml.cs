@@ -60,14 +60,14 @@ namespace Dallenor.Views{
 
             // The row factory captures model by reference; model is assigned only after this, so
             // rows must not be built until the view model exists.
-            BLEFixturesRowsView bleFixturesListItem = new BLEFixturesRowsView(this, bleFixturesList, (IBaseView baseView, IDevice fixture) =>
+            BLEFixturesRowsView bleFixturesRowsView = new BLEFixturesRowsView(this, bleFixturesList, (IBaseView baseView, IDevice fixture) =>
             {
                 return new FixtureRowItem(baseView, bleFixturesList, model, fixture, false, false, null);
             });
 
             // Create view model
             model = new BLEDetermineTypeVM(this, toast, sensor, 
-                bleFixturesListItem, Resources);
+                bleFixturesRowsView, Resources);
 
             BindingContext = model;
 

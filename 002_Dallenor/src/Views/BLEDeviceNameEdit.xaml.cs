@@ -14,7 +14,7 @@ namespace Dallenor.Views {
 	public partial class BLEDeviceNameEdit : DallenorContentPage {
 		BLEDeviceNameEditVM vm;
 
-		public BLEDeviceNameEdit(IDevice device, System.Action actionDisplayNameChanged, string pinCode)
+		public BLEDeviceNameEdit(IDevice device, Action actionDisplayNameChanged, string pinCode)
 		{
 			this.Resources = new ResourceDictionary();
 			vm = new BLEDeviceNameEditVM(this, device, actionDisplayNameChanged, pinCode);
@@ -55,7 +55,7 @@ namespace Dallenor.Views {
 		void OnNameTextChanged(object sender, TextChangedEventArgs e)
 		{
 			Entry entry = (Entry)sender;
-			if(entry.Text != "SensorSwitch" && entry.Text?.Length > 11)
+			if(entry.Text != BLEProfile.NEW_FIRMWARE_ORIGINAL_NAME && entry.Text?.Length > BLEProfile.NEW_FIRMARE_CUSTOM_NAME_LENGTH_LIMIT)
 			{
 				entry.TextChanged -= OnNameTextChanged;
 				entry.Text = e.OldTextValue;

@@ -1,10 +1,10 @@
 namespace Dallenor.Views
 {
-    public partial class BLEPushProgramming : global::Dallenor.Controls.DallenorContentPage
+    public partial class BLEPushProgramming : Dallenor.Controls.DallenorContentPage
     {
         public delegate Dallenor.ViewModels.BLEPushProgrammingBaseVM CreateViewModel(Dallenor.Controls.IBaseView view, Dallenor.Controls.ToastMessage toast, Dallenor.Views.BLEFixturesRowsView fixturesListView, Xamarin.Forms.ResourceDictionary resources);
 
-	    private global::Dallenor.ViewModels.BLEPushProgrammingBaseVM model;
+	    private Dallenor.ViewModels.BLEPushProgrammingBaseVM model;
 
         public static void PageInitialize(Xamarin.Forms.Page page)
         {

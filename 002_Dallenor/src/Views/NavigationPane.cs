@@ -30,11 +30,11 @@ namespace Dallenor.Views
         {
             // Only the NavigationListView in the XAML is wired here, so the sender is that
             // ListView.
-            var selectedItemView = sender as ListView;
+            var listView = sender as ListView;
             // Setting SelectedItem to null raises ItemSelected again with a null item; this
             // handler only clears, so the re-entry is harmless. Navigation lives in ItemTapped,
             // which still fires when the same row is tapped twice.
-            selectedItemView.SelectedItem = null;
+            listView.SelectedItem = null;
         }
 
         /// <summary>

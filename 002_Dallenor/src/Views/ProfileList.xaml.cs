@@ -14,7 +14,7 @@ namespace Dallenor.Views
 
         public override string HelpFile { get; } = "vlp_legacy";
 
-        public ProfileList(Dallenor.Models.Sensor filterSensor, ProfileType? filterProfileType)
+        public ProfileList(Sensor filterSensor, ProfileType? filterProfileType)
 		{
 			// The view model is created and bound before InitializeComponent, so XAML bindings
 			// resolve against it from the start, including the item template's ParentPage

@@ -14,8 +14,8 @@ namespace Dallenor.Views
         /// Registered as "OnModeSelected" with default -1, meaning no mode chosen; 0 and 1 select
         /// onMode0 and onMode1, any other value leaves both unselected.
         /// </summary>
-        public Xamarin.Forms.BindableProperty DimRateSelectedProperty = Xamarin.Forms.BindableProperty.Create("OnModeSelected", typeof(int),
-            typeof(SaveNewProfile), -1, Xamarin.Forms.BindingMode.TwoWay, propertyChanged: OnModeSelectedChanged);
+        public BindableProperty OnModeSelectedProperty = BindableProperty.Create("OnModeSelected", typeof(int),
+            typeof(SaveNewProfile), -1, BindingMode.TwoWay, propertyChanged: OnModeSelectedChanged);
 
         public SaveNewProfile(Sensor sensor, Profile profile)
         {
@@ -27,7 +27,7 @@ namespace Dallenor.Views
             vm.Initialize(Resources);
             // Runs after InitializeComponent so the named controls exist when the change callback
             // colours them.
-            SetBinding(DimRateSelectedProperty, new Binding("OnModeSelected", source: BindingContext));
+            SetBinding(OnModeSelectedProperty, new Binding("OnModeSelected", source: BindingContext));
 
             onMode0.FontSize = (double)App.Current.Resources["SaveNewProfileModeFontSize"];
             onMode1.FontSize = (double)App.Current.Resources["SaveNewProfileModeFontSize"];
@@ -47,12 +47,12 @@ namespace Dallenor.Views
             SaveNewProfile _this = (bindable as SaveNewProfile);
             // The unboxing cast assumes newValue is always an int; a null or other type would
             // throw.
-            int newint = (int)newValue;
-            _this.onMode0.TextColor = newint == 0 ? (Color)App.Current.Resources["SaveNewProfileModeLabelSelected"] : (Color)App.Current.Resources["SaveNewProfileModeLabelUnselected"];
-            _this.onMode1.TextColor = newint == 1 ? (Color)App.Current.Resources["SaveNewProfileModeLabelSelected"] : (Color)App.Current.Resources["SaveNewProfileModeLabelUnselected"];
-            _this.onMode0Container.BackgroundColor = newint == 0 ? (Color)App.Current.Resources["SaveNewProfileModeLabelBackgroundSelected"]
+            int selectedMode = (int)newValue;
+            _this.onMode0.TextColor = selectedMode == 0 ? (Color)App.Current.Resources["SaveNewProfileModeLabelSelected"] : (Color)App.Current.Resources["SaveNewProfileModeLabelUnselected"];
+            _this.onMode1.TextColor = selectedMode == 1 ? (Color)App.Current.Resources["SaveNewProfileModeLabelSelected"] : (Color)App.Current.Resources["SaveNewProfileModeLabelUnselected"];
+            _this.onMode0Container.BackgroundColor = selectedMode == 0 ? (Color)App.Current.Resources["SaveNewProfileModeLabelBackgroundSelected"]
                 : (Color)App.Current.Resources["SaveNewProfileModeLabelBackgroundUnselected"];
-            _this.onMode1Container.BackgroundColor = newint == 1 ? (Color)App.Current.Resources["SaveNewProfileModeLabelBackgroundSelected"]
+            _this.onMode1Container.BackgroundColor = selectedMode == 1 ? (Color)App.Current.Resources["SaveNewProfileModeLabelBackgroundSelected"]
                 : (Color)App.Current.Resources["SaveNewProfileModeLabelBackgroundUnselected"];
         }
 

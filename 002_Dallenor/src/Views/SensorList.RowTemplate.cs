@@ -7,8 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Dallenor.Views
 {
-    public partial class SensorList : Dallenor.Controls.EditContentPage   {
-        private sealed partial class bp {
+    public partial class SensorList : EditContentPage {
+        private sealed partial class SensorRowTemplate {
             internal object[] parentValues;
 
             /// <summary>

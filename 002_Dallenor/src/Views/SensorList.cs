@@ -26,7 +26,7 @@ namespace Dallenor.Views
         public SensorList()
         {
             InitializeComponent();
-            SensorListView.ItemTemplate = new DataTemplate(new bp { parentValues = new object[] { this } }.LoadDataTemplate);
+            SensorListView.ItemTemplate = new DataTemplate(new SensorRowTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
 
 			// The view model gets this page twice and the list view, so it can drive both the page
 			// and the list directly.

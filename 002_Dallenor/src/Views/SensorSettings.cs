@@ -22,7 +22,7 @@ namespace Dallenor.Views {
 
 		public override string HelpFile { get; } = "vlp_legacy";
 
-		private int delayInflateActivies; // [ms]
+		private int delayInflateActivities; // [ms]
 		private int delayInflateViews; // [ms]
 
 		private bool isAnyPageInflated { get { return customPage != null || profilePresetsPage != null || factoryResetPage != null; } }
@@ -30,7 +30,7 @@ namespace Dallenor.Views {
 		public SensorSettings(Sensor sensor, bool ble) {
 			#region Init tweak
 			IConfig config = DependencyService.Get<IConfig>();
-			delayInflateActivies = config.DelayBeforeInflatingHeavyActivities;
+			delayInflateActivities = config.DelayBeforeInflatingHeavyActivities;
 			delayInflateViews = config.DelayBeforeInflatingHeavyViews;
 			#endregion
 
@@ -63,7 +63,7 @@ namespace Dallenor.Views {
 
 			// With both delays at zero, the first page is built right here. Otherwise OnAppearing
 			// builds it, so the delay runs while the page is already on screen.
-			if (delayInflateActivies <= 0 && delayInflateViews <= 0) {
+			if (delayInflateActivities <= 0 && delayInflateViews <= 0) {
 				InflatePage(this.vm.Page);
 			}
 
@@ -185,11 +185,11 @@ namespace Dallenor.Views {
 			// shorter view delay only once some page already exists. With activities=400 and
 			// views=150, the first inflated page waits 400 ms and a later custom or factory tab
 			// waits 150 ms.
-			int delayBeforeInflatingHeavyViews = this.isAnyPageInflated && !longDelay ? this.delayInflateViews : this.delayInflateActivies; // [ms]
+			int delay = this.isAnyPageInflated && !longDelay ? this.delayInflateViews : this.delayInflateActivities; // [ms]
 
-			if (delayBeforeInflatingHeavyViews > 0) {
+			if (delay > 0) {
 				ShowLoading();
-				await Task.Delay(delayBeforeInflatingHeavyViews);
+				await Task.Delay(delay);
 			}
 		}
 		private void onAfterInflate() {

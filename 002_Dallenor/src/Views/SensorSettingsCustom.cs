@@ -35,9 +35,9 @@ namespace Dallenor.Views
             pinViewBle = null;
             Children.Clear(); 
 
-            foreach (SensorSetting setting1 in settings)
+            foreach (SensorSetting setting in settings)
             {
-                BaseSensorSetting view = SensorSettingUIFactory.CreateView(setting1, ble, viewModel);
+                BaseSensorSetting view = SensorSettingUIFactory.CreateView(setting, ble, viewModel);
                 // Only the last pin control of each kind is remembered if several appear.
                 if (view is SensorSettingPin)
                 {

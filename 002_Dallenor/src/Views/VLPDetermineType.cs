@@ -43,13 +43,13 @@ namespace Dallenor.Views
 
 		public void OpenPinDialog()
 		{
-			EntryDialog d = new EntryDialog();
+			EntryDialog dialog = new EntryDialog();
 			// The PIN is limited to three digits, matching the numeric keyboard below.
-			d.MaxLength = 3;
-			d.Title = Localization.VLPPinDialogTitle;
-			d.KeyboardType = Keyboard.Numeric;
-			d.OnDialogDismissed += Dialog_OnDialogDismissed;
-			d.Show();
+			dialog.MaxLength = 3;
+			dialog.Title = Localization.VLPPinDialogTitle;
+			dialog.KeyboardType = Keyboard.Numeric;
+			dialog.OnDialogDismissed += Dialog_OnDialogDismissed;
+			dialog.Show();
 		}
 
 		private void Dialog_OnDialogDismissed(DialogClosedEventArgs e)
