@@ -113,11 +113,11 @@ namespace Dallenor.Controls
 			// HelpFile is virtual and read from the base constructor, so an override must not
 			// depend on fields a subclass constructor sets, since those have not run yet.
 			if (HelpFile != null){
-				ToolbarItems.Add (new ToolbarItem(Dallenor.Strings.Localization.Help, "ic_support.png", new Action(OpenHelp), ToolbarItemOrder.Default, 0));
+				ToolbarItems.Add (new ToolbarItem(Dallenor.Strings.Localization.Help, "ic_support.png", OpenHelp, ToolbarItemOrder.Default, 0));
 			} else {
 				// Without help a blank, no-op toolbar item is still added, so every page carries
 				// exactly one toolbar item at index 0.
-				ToolbarItems.Add (new ToolbarItem("", "empty.png", new Action(() => { }), ToolbarItemOrder.Default, 0));
+				ToolbarItems.Add (new ToolbarItem("", "empty.png", () => { }, ToolbarItemOrder.Default, 0));
 			}
 
 			// The constructor reads "WindowBackground" and "AppTemplate" from application
@@ -334,7 +334,7 @@ namespace Dallenor.Controls
 				declaringType : typeof(T),
 				defaultValue : ViewState.Enabled,
 				defaultBindingMode: BindingMode.OneWay,
-				propertyChanged: OnVisiblityChanged);
+				propertyChanged: OnStateChanged);
 		}
 
 		public static BindableProperty CreateStateVisibleProperty<T>() where T : Xamarin.Forms.View, AnimatedView{
@@ -352,7 +352,7 @@ namespace Dallenor.Controls
 		/// a dimmed view stays clickable for the 250 ms fade, and rapid changes can finish out of
 		/// order.
 		/// </summary>
-		private async static void OnVisiblityChanged(BindableObject obj, object oldValue, object newValue)
+		private async static void OnStateChanged(BindableObject obj, object oldValue, object newValue)
 		{
 			var control = obj as View;
 			// The override-all states pass true as the third argument to SetIsEnabled; the dimmed
@@ -459,7 +459,7 @@ namespace Dallenor.Controls
 			defaultValue : false,
 			defaultBindingMode : BindingMode.TwoWay,
 			validateValue : null,
-			propertyChanged : @OnCheckedChanged);
+			propertyChanged : OnCheckedChanged);
 
 		public bool Checked{
 			get { return (bool)GetValue (CheckedProperty); }
@@ -607,19 +607,19 @@ namespace Dallenor.Controls
 		public static readonly BindableProperty StateVisibleProperty = AnimatedContentViewHelper.CreateStateVisibleProperty<AnimatedContentView>();
 
 		/// <summary>
-		/// Despite the name, this is the opacity used for the dimmed states; the parameterless
-		/// constructor makes dimmed views fully transparent.
+		/// The opacity used for the dimmed states; the parameterless constructor makes dimmed views
+		/// fully transparent.
 		/// </summary>
-		private double opacityInvisible;
+		private double opacityDisabled;
 		public AnimatedContentView() : base(){
-			opacityInvisible = 0d;
+			opacityDisabled = 0d;
 		}
 
-		public AnimatedContentView(double opacityInvisible) : base(){
-			this.opacityInvisible = opacityInvisible;
+		public AnimatedContentView(double opacityDisabled) : base(){
+			this.opacityDisabled = opacityDisabled;
 		}
 
-		public double OpacityDisabled{ get { return opacityInvisible ;} }
+		public double OpacityDisabled{ get { return opacityDisabled ;} }
 
 		public ViewState State
 		{

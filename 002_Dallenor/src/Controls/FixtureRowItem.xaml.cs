@@ -47,7 +47,7 @@ namespace Dallenor.Controls
 
 		public void OpenPinDialog(int requestCode)
 		{
-			EntryDialog d = new EntryDialog()
+			EntryDialog dialog = new EntryDialog()
 			{
 				MaxLength = 6,
 				Title = Strings.Localization.VLPPinDialogTitle,
@@ -55,13 +55,13 @@ namespace Dallenor.Controls
 			};
 			// A cancelled dialog passes nothing on, so the view model only sees confirmed PINs of
 			// up to six digits.
-			d.OnDialogDismissed += (e) => {
+			dialog.OnDialogDismissed += (e) => {
 				if (e.ResultOK)
 				{
 					this.viewModel.OnPinEntered(requestCode, e.ResultText);
 				}
 			};
-			d.Show();
+			dialog.Show();
 		}
 
 		/// <summary>

@@ -42,14 +42,14 @@ namespace Dallenor.Controls
 
 					// Items are matched with Equals against the current SelectedItem; when there
 					// are duplicates the last match wins.
-					foreach (var obj2 in newValue as List<object>)
+					foreach (var item in newValue as List<object>)
 					{
-						if (obj2.Equals(currentItem))
+						if (item.Equals(currentItem))
 						{
 							i = count ;
 						}
 						// Converter must be set before Items, or this call throws.
-						picker.Items.Add (converter.Convert (obj2, typeof(string), null, Strings.Localization.Culture) as string) ;
+						picker.Items.Add (converter.Convert (item, typeof(string), null, Strings.Localization.Culture) as string) ;
 						count++ ;
 					}
 
@@ -67,7 +67,7 @@ namespace Dallenor.Controls
 			}
 		}
 
-	    public static BindableProperty SelectedItemProperty = BindableProperty.Create("SelectedItem", typeof(object), typeof(PickerItem), null, BindingMode.TwoWay, null, new BindableProperty.BindingPropertyChangedDelegate(OnSelectedChanged));
+	    public static BindableProperty SelectedItemProperty = BindableProperty.Create("SelectedItem", typeof(object), typeof(PickerItem), null, BindingMode.TwoWay, null, OnSelectedChanged);
 
 		/// <summary>
 		/// Maps the picker's display string back to a value through the same converter, so Convert

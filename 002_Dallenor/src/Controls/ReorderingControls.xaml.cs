@@ -12,21 +12,21 @@ namespace Dallenor.Controls
 		/// <summary>
 		/// Changes are pushed one way into vm through OnOrderCommandChanged; vm never writes back.
 		/// </summary>
-		public static BindableProperty OrderCommandProperty = BindableProperty.Create(nameof(OrderCommand), typeof(OrderCommand), typeof(ReorderingControls), null, BindingMode.OneWay, null, OnOrderCommandChanged, null, null, null);
+		public static BindableProperty OrderCommandProperty = BindableProperty.Create(nameof(OrderCommand), typeof(OrderCommand), typeof(ReorderingControls), null, BindingMode.OneWay, null, OnOrderCommandChanged);
 		public OrderCommand OrderCommand
 		{
 			get { return (OrderCommand)GetValue(OrderCommandProperty); }
 			set { SetValue(OrderCommandProperty, value); }
 		}
 
-		public static BindableProperty ItemProperty = BindableProperty.Create(nameof(Item), typeof(UIReorderElement), typeof(ReorderingControls), null, BindingMode.OneWay, null, OnItemChanged, null, null, null);
+		public static BindableProperty ItemProperty = BindableProperty.Create(nameof(Item), typeof(UIReorderElement), typeof(ReorderingControls), null, BindingMode.OneWay, null, OnItemChanged);
 		public UIReorderElement Item
 		{
 			get { return (UIReorderElement)GetValue(ItemProperty); }
 			set { SetValue(ItemProperty, value); }
 		}
 
-		public static BindableProperty ListProperty = BindableProperty.Create(nameof(List), typeof(List<UIReorderElement>), typeof(ReorderingControls), null, BindingMode.OneWay, null, OnListChanged, null, null, null);
+		public static BindableProperty ListProperty = BindableProperty.Create(nameof(List), typeof(List<UIReorderElement>), typeof(ReorderingControls), null, BindingMode.OneWay, null, OnListChanged);
 		public List<UIReorderElement> List
 		{
 			get { return (List<UIReorderElement>)GetValue(ListProperty); }
@@ -37,21 +37,21 @@ namespace Dallenor.Controls
 		/// Defaults to true, so the buttons follow vm until the list screen says otherwise; first
 		/// and last default to false.
 		/// </summary>
-		public static BindableProperty UIIsVisibleProperty = BindableProperty.Create(nameof(UIIsVisible), typeof(bool), typeof(ReorderingControls), true, BindingMode.OneWay, null, OnUIIsVisibleChanged, null, null, null);
+		public static BindableProperty UIIsVisibleProperty = BindableProperty.Create(nameof(UIIsVisible), typeof(bool), typeof(ReorderingControls), true, BindingMode.OneWay, null, OnUIIsVisibleChanged);
 		public bool UIIsVisible
 		{
 			get { return (bool)GetValue(UIIsVisibleProperty); }
 			set { SetValue(UIIsVisibleProperty, value); }
 		}
 
-		public static BindableProperty UIIsLastItemProperty = BindableProperty.Create(nameof(UIIsLastItem), typeof(bool), typeof(ReorderingControls), false, BindingMode.OneWay, null, OnUIIsLastItemChanged, null, null, null);
+		public static BindableProperty UIIsLastItemProperty = BindableProperty.Create(nameof(UIIsLastItem), typeof(bool), typeof(ReorderingControls), false, BindingMode.OneWay, null, OnUIIsLastItemChanged);
 		public bool UIIsLastItem
 		{
 			get { return (bool)GetValue(UIIsLastItemProperty); }
 			set { SetValue(UIIsLastItemProperty, value); }
 		}
 
-		public static BindableProperty UIIsFirstItemProperty = BindableProperty.Create(nameof(UIIsFirstItem), typeof(bool), typeof(ReorderingControls), false, BindingMode.OneWay, null, OnUIIsFirstItemChanged, null, null, null);
+		public static BindableProperty UIIsFirstItemProperty = BindableProperty.Create(nameof(UIIsFirstItem), typeof(bool), typeof(ReorderingControls), false, BindingMode.OneWay, null, OnUIIsFirstItemChanged);
 		public bool UIIsFirstItem
 		{
 			get { return (bool)GetValue(UIIsFirstItemProperty); }

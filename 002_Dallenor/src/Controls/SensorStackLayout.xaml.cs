@@ -15,7 +15,7 @@ namespace Dallenor.Controls
 		public static BindableProperty ItemProperty = BindableProperty.Create(propertyName: "Item",
 			returnType: typeof(UIReorderElement),
 			declaringType: typeof(SensorStackLayout),
-			defaultValue: default(UIReorderElement),
+			defaultValue: null,
 			defaultBindingMode: BindingMode.TwoWay,
 			propertyChanged: OnItemChanged);
 

@@ -33,8 +33,8 @@ namespace Dallenor.Controls
         /// </summary>
         static void OnValueChanged(BindableObject obj, object oldValue, object newValue)
         {
-            var prop = (SettingsInfoItem)obj;
-            prop.labelValue.Text = newValue as string;
+            var view = (SettingsInfoItem)obj;
+            view.labelValue.Text = newValue as string;
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Dallenor.Controls
 		/// <summary>
 		/// Digits only; an empty string does not match, so it falls to the other branches.
 		/// </summary>
-		private Regex r = new Regex("^[0-9]+$", RegexOptions.Singleline);
+		private Regex digitsRegex = new Regex("^[0-9]+$", RegexOptions.Singleline);
 
 		// Set while a new default clears the entries, so those clears are not undone.
 		private bool resetting = false;
@@ -56,10 +56,10 @@ namespace Dallenor.Controls
 		/// </summary>
 		protected bool onEntryChanged(Entry entry, TextChangedEventArgs args)
 		{
-			bool character = false;
+			bool hasDigit = false;
 			String text = args.NewTextValue;
 
-			if (text != null && !r.Match(text).Success) {
+			if (text != null && !digitsRegex.Match(text).Success) {
 				entry.Text = args.OldTextValue;
 			} else if (text?.Length > 1) {
 				String oldText = args.OldTextValue;
@@ -73,9 +73,9 @@ namespace Dallenor.Controls
 				text = newText.Substring (newText.Length - 1, 1);
 
 				entry.Text = text;
-				character = true;
+				hasDigit = true;
 			} else if (text?.Length == 1) {
-				character = true;
+				hasDigit = true;
 			} else {
 				switch (text) {
 					case "":
@@ -93,7 +93,7 @@ namespace Dallenor.Controls
 			// source receives it.
 			Pin = getPin ();
 
-			return character;
+			return hasDigit;
 		}
 
 		/// <summary>

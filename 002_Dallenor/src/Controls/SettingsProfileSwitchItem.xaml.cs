@@ -57,9 +57,9 @@ namespace Dallenor.Controls
 
         static void OnTitleChanged(BindableObject obj, object oldValue, object newValue)
         {
-            var prop = (SettingsProfileSwitchItem)obj;
+            var view = (SettingsProfileSwitchItem)obj;
             // A non-string or null value leaves the label empty.
-            prop.labelTitle.Text = newValue as string;
+            view.labelTitle.Text = newValue as string;
         }
 
         /// <summary>
@@ -67,16 +67,16 @@ namespace Dallenor.Controls
         /// </summary>
         static void OnLinkVisibleChanged(BindableObject obj, object oldValue, object newValue)
         {
-            var prop = (SettingsProfileSwitchItem)obj;
+            var view = (SettingsProfileSwitchItem)obj;
             if ((bool)newValue)
             {
-                prop.labelValue.IsVisible = true;
-                prop.labelTitle.WidthRequest = 180;
+                view.labelValue.IsVisible = true;
+                view.labelTitle.WidthRequest = 180;
             }
             else
             {
-                prop.labelValue.IsVisible = false;
-                prop.labelTitle.WidthRequest = -1;
+                view.labelValue.IsVisible = false;
+                view.labelTitle.WidthRequest = -1;
             }
         }
     }
