@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Dallenor.Bluetooth;
 using Dallenor.LightProtocol.Commands;
 using Dallenor.Models;
 using System.Text;
@@ -14,7 +15,7 @@ namespace Dallenor.LightProtocol
     {
         public BLECommand CreateChangeDeviceName(String name)
         {
-            return new BLECommand("58feaad1-d0b0-4585-8cb8-6a09031cce2d", Encoding.UTF8.GetBytes(name));
+            return new BLECommand(BLEProfile.CHARACTERISTIC_DEVICE_NAME_WRITABLE, Encoding.UTF8.GetBytes(name));
         }
 
         public BLECommand CreateGDHDaylightSetPoint(double value)
@@ -29,47 +30,47 @@ namespace Dallenor.LightProtocol
 
         public BLECommand CreateFactoryResetCommand()
         {
-            return new BLECommand("7104e873-7686-466d-a0d1-127a092f410c", ProtocolValues.BLE_RESTORE_DEFAULT_PARAMETERS_VALUE);
+            return new BLECommand(BLEProfile.CHARACTERISTIC_SMART_HUB_SERVICE_RESTORE_DEFAULT_PARAMETERS, ProtocolValues.BLE_RESTORE_DEFAULT_PARAMETERS_VALUE);
         }
 
         public BLECommand CreateCurtsyCommand()
         {
-            return new BLECommand("7104d4b9-7686-466d-a0d1-127a092f410c", (byte)1);
+            return new BLECommand(BLEProfile.CHARACTERISTIC_IDENTIFICATION_MODE_UUID, (byte)1);
         }
 
         public BLECommand CreateDarknessSetpointCommand(float fc)
         {
-            return new BLECommand("7104e8f1-7686-466d-a0d1-127a092f410c", ProtocolValues.ConvertFootCandleToVLPTransmittableByte(fc));
+            return new BLECommand(BLEProfile.CHARACTERISTIC_PHOTOCELL_SET_POINT_2_UUID, ProtocolValues.ConvertFootCandleToVLPTransmittableByte(fc));
         }
 
         public BLECommand CreateDimToOffDelayCommand(TimeDelay timeDelay)
         {
-            return new BLECommand("7104f3a3-7686-466d-a0d1-127a092f410c", timeDelay.ProtocolValue);
+            return new BLECommand(BLEProfile.CHARACTERISTIC_DIM_TO_OFF_TIME_UUID, timeDelay.ProtocolValue);
         }
 
         public BLECommand CreateOccupancyTimeDelayCommand(TimeDelay timeDelay)
         {
-            return new BLECommand("71041bbe-7686-466d-a0d1-127a092f410c", timeDelay.ProtocolValue);
+            return new BLECommand(BLEProfile.CHARACTERISTIC_OCCUPANCY_TIME_DELAY_UUID, timeDelay.ProtocolValue);
         }
 
         public BLECommand CreatePhotocellModeCommand(PhotoCellMode photoCellMode)
         {
-            return new BLECommand("710495a8-7686-466d-a0d1-127a092f410c", ProtocolValues.ConvertPhotoCellMode(photoCellMode));
+            return new BLECommand(BLEProfile.CHARACTERISTIC_PHOTOCELL_MODE_UUID, ProtocolValues.ConvertPhotoCellMode(photoCellMode));
         }
 
         public BLECommand CreateSetOnModeCommand(OnMode onMode)
         {
-            return new BLECommand("71048df9-7686-466d-a0d1-127a092f410c", (byte)onMode.ProtocolValue);
+            return new BLECommand(BLEProfile.CHARACTERISTIC_ON_MODE_UUID, (byte)onMode.ProtocolValue);
         }
 
         public BLECommand CreateStartAutomaticCalibrationCommand()
         {
-            return new BLECommand("7104fb5e-7686-466d-a0d1-127a092f410c", ProtocolValues.START_AUTOMATIC_CALIBRATION_VALUE);
+            return new BLECommand(BLEProfile.CHARACTERISTIC_AUTO_SET_POINT_UUID, ProtocolValues.START_AUTOMATIC_CALIBRATION_VALUE);
         }
 
         public BLECommand CreateTestModeDisableCommand()
         {
-            return new BLECommand("71047c4f-7686-466d-a0d1-127a092f410c", ProtocolValues.EXIT_TEST_MODE_VALUE);
+            return new BLECommand(BLEProfile.CHARACTERISTIC_TEST_MODE_UUID, ProtocolValues.EXIT_TEST_MODE_VALUE);
         }
 
         /// <summary>
@@ -77,7 +78,7 @@ namespace Dallenor.LightProtocol
         /// </summary>
         public BLECommand CreateTestModeEnableCommand()
         {
-            return new BLECommand("71047c4f-7686-466d-a0d1-127a092f410c", ProtocolValues.ENTER_TEST_MODE_VALUE);
+            return new BLECommand(BLEProfile.CHARACTERISTIC_TEST_MODE_UUID, ProtocolValues.ENTER_TEST_MODE_VALUE);
         }
 
         public BLECommand CreateUnlockCommand(String pinCode)
@@ -95,7 +96,7 @@ namespace Dallenor.LightProtocol
 
         public BLECommand CreateWriteSetPointCommand(float calibrationFc)
         {
-            return new BLECommand("71048bec-7686-466d-a0d1-127a092f410c", ProtocolValues.ConvertFootCandleToVLPTransmittableByte(calibrationFc));
+            return new BLECommand(BLEProfile.CHARACTERISTIC_PHOTOCELL_SET_POINT_1_UUID, ProtocolValues.ConvertFootCandleToVLPTransmittableByte(calibrationFc));
         }
 
         /// <summary>

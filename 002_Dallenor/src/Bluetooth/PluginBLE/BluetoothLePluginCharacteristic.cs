@@ -63,8 +63,8 @@ namespace Dallenor.Bluetooth.PluginBLE
 			// A read that times out after 15 seconds returns null and is not decrypted.
 			if (await TaskUtils.TaskWithTimeout(readTask, 15000) == readTask)
 			{
-				var encryptedByte = readTask.Result;
-				return connection.Encryption.Decrypt(encryptedByte);
+				var encryptedBytes = readTask.Result;
+				return connection.Encryption.Decrypt(encryptedBytes);
 			}
 			return null;
 		}

@@ -74,7 +74,7 @@ namespace Dallenor.Bluetooth.PluginBLE
 			// When Bluetooth is off, this returns false with no connect attempt and no exception.
 			if (adapterImpl.PluginBLE.IsOn)
 			{
-				var parameters = new Plugin.BLE.Abstractions.ConnectParameters();
+				var parameters = new ConnectParameters();
 				Task connectTask = TaskUtils.AwaitTaskOnMainThreadAsync(adapterImpl.PluginAdapter.ConnectToDeviceAsync(device, parameters));
 
 				// Wait for the connect task or timeout

@@ -18,7 +18,7 @@ namespace Dallenor.LightProtocol.Commands {
         AsymmetricCipherKeyPair keyPair;
 		byte[] sharedKey;
 
-		public BLEEncryptCommand () : base("eacfd0d7-0556-4dec-99a3-a86f213e093d", null) {
+		public BLEEncryptCommand () : base(BLEProfile.CHARACTERISTIC_PUBLIC_KEY, null) {
 			bleAuth = new BLEAuthentication();
 		}
 
@@ -32,7 +32,7 @@ namespace Dallenor.LightProtocol.Commands {
 				throw new System.Exception("BLEEncryptCommand value is null");
 			}
 			foreach (var c in characteristics) {
-				if (c.Uuid == "eacfd0d7-0556-4dec-99a3-a86f213e093d") {
+				if (c.Uuid == BLEProfile.CHARACTERISTIC_PUBLIC_KEY) {
                     try {
                         // The handler is attached and updates are started before writing, so a
                         // reply to the last frame is not missed.

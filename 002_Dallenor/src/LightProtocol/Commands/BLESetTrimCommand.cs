@@ -25,11 +25,11 @@ public class BLESetTrimCommand : BLECommand {
     int currentTrimLow = -1;
     foreach (var c in characteristics) {
       // TRIM_HIGH_CHARACTERISTIC
-      if (c.Uuid == "7104447b-7686-466d-a0d1-127a092f410c") {
+      if (c.Uuid == BLEProfile.CHARACTERISTIC_RANGE_MAX_UUID) {
         currentTrimHigh = ProtocolValues.ConvertFromDimLevel(await c.ReadAsync());
       }
       // TRIM_LOW_CHARACTERISTIC
-      else if (c.Uuid == "7104f6a7-7686-466d-a0d1-127a092f410c") {
+      else if (c.Uuid == BLEProfile.CHARACTERISTIC_DIMMING_RANGE_MIN_UUID) {
         currentTrimLow = ProtocolValues.ConvertFromDimLevel(await c.ReadAsync());
       }
     }
@@ -83,12 +83,12 @@ public class BLESetTrimCommand : BLECommand {
   
   Task<bool> writeHighTrim(Connection connection, List<ICharacteristic> characteristics, int? value) {
     Logger.D("Write high trim: " + value.Value);
-    return writeCharacteristicAsync(connection, characteristics, "7104447b-7686-466d-a0d1-127a092f410c", new[] { ProtocolValues.ConvertToDimLevel(value.Value) });
+    return writeCharacteristicAsync(connection, characteristics, BLEProfile.CHARACTERISTIC_RANGE_MAX_UUID, new[] { ProtocolValues.ConvertToDimLevel(value.Value) });
   }
 
   Task<bool> writeLowTrim(Connection connection, List<ICharacteristic> characteristics, int? value) {
     Logger.D("Write low trim: " + value.Value);
-    return writeCharacteristicAsync(connection, characteristics, "7104f6a7-7686-466d-a0d1-127a092f410c", new[] { ProtocolValues.ConvertToDimLevel(value.Value) });
+    return writeCharacteristicAsync(connection, characteristics, BLEProfile.CHARACTERISTIC_DIMMING_RANGE_MIN_UUID, new[] { ProtocolValues.ConvertToDimLevel(value.Value) });
   }
 
   async Task waitBetweenTrimWrites() {

@@ -1,7 +1,7 @@
 namespace Dallenor.LightProtocol.Commands
 {
     /// <summary>
-    /// Opens every flash stream. ProtocolValues names no sync value, so one byte 0x55 is used: sent
+    /// Opens every flash stream with one byte 0x55: sent
     /// least significant bit first it alternates long and short flashes, starting long, which lets
     /// the receiver learn both durations before the first frame.
     /// </summary>

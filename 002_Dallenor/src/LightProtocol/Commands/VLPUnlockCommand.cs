@@ -3,7 +3,7 @@ namespace Dallenor.LightProtocol.Commands
     /// <summary>
     /// Unlocks the sensor with its PIN so it accepts the commands that follow. Laid out like a
     /// four-byte command: the code 0xF0 (above every parameter number) and its complement, then
-    /// the PIN high byte first. ProtocolValues names no unlock code, so this one is chosen here.
+    /// the PIN high byte first.
     /// </summary>
     public class VLPUnlockCommand : VLPCommand
     {
