@@ -39,11 +39,11 @@ namespace Dallenor.Droid.CustomRenderers {
       base.OnElementPropertyChanged (sender, e);
 
       if (e.PropertyName == Dallenor.Controls.CheckBox.CheckedProperty.PropertyName) {
-        var nativeChkbox = Element;
+        var formsCheckbox = Element;
         var androidCheckbox = Control;
 
-        if (nativeChkbox != null && androidCheckbox != null) {
-          androidCheckbox.Checked = nativeChkbox.Checked;
+        if (formsCheckbox != null && androidCheckbox != null) {
+          androidCheckbox.Checked = formsCheckbox.Checked;
         }
       }
     }

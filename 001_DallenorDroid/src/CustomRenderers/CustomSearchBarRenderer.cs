@@ -16,11 +16,11 @@ namespace Dallenor.Droid.CustomRenderers {
 
       if (searchView != null) {
         searchView.SetBackgroundResource (Resource.Drawable.searchbar_background);
-        var icon = Context.Resources.GetIdentifier ("android:id/search_mag_icon", null, null);
+        var iconId = Context.Resources.GetIdentifier ("android:id/search_mag_icon", null, null);
         // GetIdentifier returns 0 when the id is absent on this platform version, so each step is
         // skipped instead of failing.
-        if (icon != 0) {
-          var searchIcon = searchView.FindViewById (icon);
+        if (iconId != 0) {
+          var searchIcon = searchView.FindViewById (iconId);
           if (searchIcon != null) {
             (searchIcon.LayoutParameters as LinearLayout.LayoutParams).LeftMargin = 0;
           }

@@ -22,7 +22,7 @@ namespace Dallenor.Droid.CustomRenderers {
     public DallenorNavigationRenderer () : base () {
       // The base renderer's toolbar field is private, so it is read by reflection; if that field
       // is renamed this returns null and GetValue below throws.
-      toolbarField = typeof (NavigationPageRenderer).GetField ("_toolbar", (BindingFlags) (BindingFlags.NonPublic | BindingFlags.Instance));
+      toolbarField = typeof (NavigationPageRenderer).GetField ("_toolbar", BindingFlags.NonPublic | BindingFlags.Instance);
     }
 
     /// <summary>

@@ -24,7 +24,7 @@ namespace Dallenor.Droid.CustomRenderers {
     /// The JNI handle constructor skips init, so toolbars made that way have null centre views and
     /// the Show and Hide methods would throw.
     /// </summary>
-    public DallenorToolbar (System.IntPtr a, JniHandleOwnership b) : base (a, b) { }
+    public DallenorToolbar (System.IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
     public DallenorToolbar (Context context) : base (context) {
       init (context);
     }
