@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.WindowsAzure.MobileServices (Azure Mobile Apps client): the client, its user, table queries
-// and the HTTP error; written from the calls in 002_Dallenor (DataManager, AzureOperationRunner).
+// and the HTTP error; written from the calls in Dallenor/ (DataManager, AzureOperationRunner).
 using System;
 using System.Collections.Generic;
 using System.Linq;
